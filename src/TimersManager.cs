@@ -7,8 +7,8 @@ using UniLinq;
 namespace DalriVex
 {
     /// <summary>
-    /// Runs public methods marked with Timer on the target, plus queued delayed actions, each time
-    /// Service is called.
+    /// Runs methods of any visibility marked with Timer on the target, plus queued delayed actions,
+    /// each time Service is called.
     /// </summary>
     public class TimersManager
     {
@@ -33,9 +33,9 @@ namespace DalriVex
             tasks = new List<Task>();
             timers = new List<TimerInfo>();
             
-            // Only public methods are scanned, and Service invokes them with no arguments, so
+            // Methods of any visibility are scanned, and Service invokes them with no arguments, so
             // marked methods must take none.
-            MethodInfo[] methodInfos = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
+            MethodInfo[] methodInfos = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
             foreach (MethodInfo methodInfo in methodInfos)
             {
                 object[] attrs = methodInfo.GetCustomAttributes(true);
