@@ -1,4 +1,3 @@
-using Loader;
 using UnityEngine;
 
 namespace DalriVex.FlatArmy

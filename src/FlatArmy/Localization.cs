@@ -60,6 +60,7 @@ namespace DalriVex.FlatArmy {
         }
 
         public void SwitchToLocale(string language) {
+            CurrentLanguage = language.ToLower();
             // Switching only overwrites keys present in the new language. Keys from the previous
             // language that it lacks keep their old text.
             foreach (XmlNode child in locales.ChildNodes) {

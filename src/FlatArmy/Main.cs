@@ -30,6 +30,10 @@ namespace DalriVex.FlatArmy
             StateMachine = new StateMachine(Data);
             StateMachine.Add(new HangarState());
             StateMachine.Add(new CombatState());
+
+            L.Init();
+            Options.LoadSettings();
+            AnalogInput.Init();
         }
 
         private void Start()

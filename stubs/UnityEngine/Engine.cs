@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's player loop. The host calls Engine.Frame once a frame with the
-// seconds elapsed; Time follows what it passes. A frame runs FixedUpdate, Start (before a
-// behaviour's first Update), Update, the coroutines and LateUpdate on active, enabled behaviours.
+// seconds elapsed; Time follows what it passes. A frame runs Start (before a behaviour's first
+// FixedUpdate and Update), FixedUpdate, Update, the coroutines and LateUpdate on active, enabled
+// behaviours, then hands each camera's image to OnRenderImage.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -14,11 +15,6 @@ namespace UnityEngine
         {
             Time.Advance(seconds);
             MonoBehaviour[] behaviours = Live().ToArray();
-            Run(behaviours, "FixedUpdate");
-            foreach (MonoBehaviour b in behaviours)
-            {
-                b.StepCoroutines(true);
-            }
             foreach (MonoBehaviour b in behaviours)
             {
                 if (!b.started && IsLive(b))
@@ -27,12 +23,18 @@ namespace UnityEngine
                     b.SendMessageToSelf("Start");
                 }
             }
+            Run(behaviours, "FixedUpdate");
+            foreach (MonoBehaviour b in behaviours)
+            {
+                b.StepCoroutines(true);
+            }
             Run(behaviours, "Update");
             foreach (MonoBehaviour b in behaviours)
             {
                 b.StepCoroutines(false);
             }
             Run(behaviours, "LateUpdate");
+            Render(behaviours);
             foreach (KeyValuePair<float, Object> pending in pendingDestroys.ToArray())
             {
                 if (pending.Key <= Time.time)
@@ -69,6 +71,22 @@ namespace UnityEngine
         private static bool IsLive(MonoBehaviour b)
         {
             return !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
+        }
+
+        /// <summary>
+        /// Each enabled camera hands its image to the OnRenderImage of the behaviours beside it.
+        /// </summary>
+        private static void Render(MonoBehaviour[] behaviours)
+        {
+            foreach (MonoBehaviour b in behaviours)
+            {
+                Camera camera = b.GetComponent<Camera>();
+                System.Reflection.MethodInfo method = b.GetType().GetMethod("OnRenderImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (method != null && camera != null && camera.enabled && IsLive(b) && b.started)
+                {
+                    method.Invoke(b, new object[] { new RenderTexture(), null });
+                }
+            }
         }
 
         private static void Run(MonoBehaviour[] behaviours, string message)

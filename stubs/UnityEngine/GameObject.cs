@@ -153,9 +153,15 @@ namespace UnityEngine
 
         internal Component AttachComponent(Type type, bool activate)
         {
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                if (GetComponent(required.RequiredType) == null)
+                {
+                    AttachComponent(required.RequiredType, activate);
+                }
+            }
             var component = (Component)Activator.CreateInstance(type, true);
             component.gameObject = this;
-            component.name = name;
             components.Add(component);
             if (activate && activeInHierarchy && component is Behaviour)
             {

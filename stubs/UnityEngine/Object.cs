@@ -12,10 +12,23 @@ namespace UnityEngine
         private string objectName;
         internal bool destroyed;
 
+        /// <summary>
+        /// A component's name is its GameObject's.
+        /// </summary>
         public string name
         {
-            get { return objectName; }
-            set { objectName = value; }
+            get { return this is Component && !ReferenceEquals(((Component)this).gameObject, null) ? ((Component)this).gameObject.name : objectName; }
+            set
+            {
+                if (this is Component && !ReferenceEquals(((Component)this).gameObject, null))
+                {
+                    ((Component)this).gameObject.name = value;
+                }
+                else
+                {
+                    objectName = value;
+                }
+            }
         }
 
         public static bool operator ==(Object a, Object b)

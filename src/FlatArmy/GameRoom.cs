@@ -1,0 +1,14 @@
+namespace DalriVex.FlatArmy
+{
+    public class GameRoom
+    {
+        public enum GameTypeEnum
+        {
+            Colors,
+            Deathmatch,
+            TeamDeathmatch,
+            Conquest,
+            Collect
+        }
+    }
+}

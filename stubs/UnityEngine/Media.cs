@@ -1,0 +1,171 @@
+// Stand-in for the Unity engine's assets, audio, rendering and input: plain holders of their
+// values, with no audio output and no rendering.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Sprite : Object
+    {
+    }
+
+    public class Texture : Object
+    {
+    }
+
+    public class RenderTexture : Texture
+    {
+    }
+
+    public class AudioClip : Object
+    {
+    }
+
+    public class Shader : Object
+    {
+        public bool isSupported = true;
+    }
+
+    public enum HideFlags
+    {
+        None = 0,
+        HideAndDontSave = 61
+    }
+
+    public class Material : Object
+    {
+        private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Shader shader;
+        public HideFlags hideFlags;
+        public Color color = Color.white;
+
+        public void SetFloat(string propertyName, float value)
+        {
+            floats[propertyName] = value;
+        }
+
+        public float GetFloat(string propertyName)
+        {
+            float value;
+            return floats.TryGetValue(propertyName, out value) ? value : 0f;
+        }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public Material sharedMaterial;
+
+        public Material material
+        {
+            get { return sharedMaterial; }
+            set { sharedMaterial = value; }
+        }
+    }
+
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest, Material mat)
+        {
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public float spatialBlend;
+
+        public bool isPlaying { get; private set; }
+
+        public void Play()
+        {
+            isPlaying = clip != null;
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+    }
+
+    public class Camera : Behaviour
+    {
+        public float orthographicSize = 5f;
+
+        public static Camera main
+        {
+            get { return FindObjectOfType<Camera>(); }
+        }
+
+        /// <summary>
+        /// Orthographic: the screen's height spans twice orthographicSize world units around the
+        /// camera's position.
+        /// </summary>
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float unitsPerPixel = orthographicSize * 2f / Screen.height;
+            Vector3 camera = transform.position;
+            return new Vector3(camera.x + (position.x - Screen.width / 2f) * unitsPerPixel, camera.y + (position.y - Screen.height / 2f) * unitsPerPixel, camera.z + position.z);
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            float pixelsPerUnit = Screen.height / (orthographicSize * 2f);
+            Vector3 camera = transform.position;
+            return new Vector3(Screen.width / 2f + (position.x - camera.x) * pixelsPerUnit, Screen.height / 2f + (position.y - camera.y) * pixelsPerUnit, position.z - camera.z);
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width = 1920;
+        public static int height = 1080;
+    }
+
+    /// <summary>
+    /// The axes are what the host's input sets through SetAxis.
+    /// </summary>
+    public static class Input
+    {
+        private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+
+        public static float GetAxis(string axisName)
+        {
+            float value;
+            return axes.TryGetValue(axisName, out value) ? value : 0f;
+        }
+
+        public static void SetAxis(string axisName, float value)
+        {
+            axes[axisName] = Mathf.Clamp(value, -1f, 1f);
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Transform transform { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class RequireComponent : Attribute
+    {
+        public RequireComponent(Type requiredComponent)
+        {
+            RequiredType = requiredComponent;
+        }
+
+        internal Type RequiredType { get; private set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public class HideInInspector : Attribute
+    {
+    }
+}
