@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using DalriVex.Player;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace DalriVex.FlatArmy
 {
@@ -232,7 +230,7 @@ namespace DalriVex.FlatArmy
 
 		public static ArmorItem Create(Rarity rarity)
 		{
-			var slot = Helper.GetRandomValue(ArmorSlotEnum.Body, ArmorSlotEnum.Headgear, ArmorSlotEnum.Legs);
+			var slot = Helper.GetRandomValue(new[] { ArmorSlotEnum.Body, ArmorSlotEnum.Headgear, ArmorSlotEnum.Legs });
 			return Create(rarity, slot);
 		}
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DalriVex.Hangar;
-using DalriVex.Battle;
 using UnityEngine;
 
 namespace DalriVex.FlatArmy
@@ -150,7 +148,7 @@ namespace DalriVex.FlatArmy
 				{
 					if (item.Value == 1)
 					{
-						reward = WeaponItem.Create (rarity, DamageTypeEnum.Undefined);
+						reward = WeaponItem.Create (rarity, DamageTypeEnum.Unknown);
 					}
 					else
 					if (item.Value == 0)

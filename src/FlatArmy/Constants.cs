@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DalriVex.Combat;
 
 namespace DalriVex.FlatArmy
 {

@@ -12,9 +12,9 @@ namespace DalriVex.FlatArmy
 
         public static readonly Dictionary<Rarity, float> RarityMultiplier = new Dictionary<Rarity, float>
         {
-            { Rarity.Common, 1f },
-            { Rarity.Uncommon, 1.25f },
-            { Rarity.Rare, 1.5f }
+            { Rarity.Common, 0f },
+            { Rarity.Uncommon, 0.25f },
+            { Rarity.Rare, 0.5f }
         };
 
         public static float UpgradeMultiplier = 0.1f;

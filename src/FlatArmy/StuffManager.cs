@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using DalriVex.FlatArmy.Common;
-using SP;
 using UniLinq;
 using UnityEngine;
-using SPCo;
 using XmlNode = System.Xml.XmlNode;
 using Debug = UnityEngine.Debug;
 

@@ -105,7 +105,7 @@ namespace Game.Tests
             Assert.True(Helper.InRange(5, 10, 1));
             Assert.False(Helper.InRange(11, 1, 10));
             Assert.Equal(string.Empty, Helper.CalcTimePressing(DateTime.UtcNow.AddSeconds(-1)));
-            Assert.Equal(1.3f, Helper.GetStatBonus(Rarity.Common, 3), 5);
+            Assert.Equal(0.55f, Helper.GetStatBonus(Rarity.Uncommon, 3), 5);
         }
     }
 }

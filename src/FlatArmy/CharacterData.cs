@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace DalriVex.FlatArmy
+{
+    /// <summary>
+    /// The player's account: level, currencies, crafting parts and the armory.
+    /// </summary>
+    public class CharacterData : AccountInfo
+    {
+        public static CharacterData Instance { get; set; }
+
+        private readonly Dictionary<CurrencyEnum, ProtectedInt> currencies = new Dictionary<CurrencyEnum, ProtectedInt>();
+
+        public CharacterData()
+        {
+            Level = 1;
+            ArmoryInfo = new Armory();
+            InventoryItems = new List<InventoryItem>();
+        }
+
+        public Armory ArmoryInfo { get; private set; }
+
+        public List<InventoryItem> InventoryItems { get; private set; }
+
+        [SaveValue]
+        public float LevelProgress;
+        [SaveValue]
+        public bool IsCheater;
+        [SaveValue]
+        public DateTime WheelLastDate;
+        [SaveValue]
+        public bool TutorialNeedRegistration;
+
+        public int GetCurrency(CurrencyEnum type)
+        {
+            ProtectedInt amount;
+            return currencies.TryGetValue(type, out amount) ? (int)amount : 0;
+        }
+
+        public void ChangeCurrency(CurrencyEnum type, int amount)
+        {
+            currencies[type] = GetCurrency(type) + amount;
+        }
+
+        public int GetInventoryItemsAmount(InventoryItem item)
+        {
+            var stack = FindStack(item);
+            return stack == null ? 0 : stack.Amount;
+        }
+
+        /// <summary>
+        /// Adds the item's Amount, which may be negative, to the stack of the same part.
+        /// </summary>
+        public void ChangeInventoryItemsAmount(InventoryItem item)
+        {
+            var stack = FindStack(item);
+            if (stack == null)
+            {
+                stack = new InventoryItem(item.Rarity, item.ItemType, item.ItemSubtype) { Amount = 0 };
+                InventoryItems.Add(stack);
+            }
+            stack.Amount += item.Amount;
+        }
+
+        private InventoryItem FindStack(InventoryItem item)
+        {
+            return InventoryItems.FirstOrDefault(o => o.ItemType == item.ItemType && o.ItemSubtype == item.ItemSubtype && o.Rarity == item.Rarity);
+        }
+
+        /// <summary>
+        /// A currency, a part, or a weapon or armor, which joins the armory.
+        /// </summary>
+        public void AddRewardItem(IRewardItem item)
+        {
+            if (item is CurrencyItem)
+            {
+                ChangeCurrency(((CurrencyItem)item).CurrencyType, ((CurrencyItem)item).Amount);
+            }
+            if (item is InventoryItem)
+            {
+                ChangeInventoryItemsAmount((InventoryItem)item);
+            }
+            if (item is WeaponItem)
+            {
+                ArmoryInfo.Add((WeaponItem)item);
+            }
+            if (item is ArmorItem)
+            {
+                ArmoryInfo.Add((ArmorItem)item);
+            }
+        }
+    }
+}
