@@ -39,7 +39,7 @@ namespace Game.Tests
             Assert.Equal(4, main.Data.Get<List<ISelectorItem>>(ListItemSelector.ValuesDataname("mission_gametype")).Count);
             Assert.Equal(GameRoom.GameTypeEnum.Deathmatch, main.Data.Get<GameTypeInfo>("mission_gametype").Type);
 
-            L.Localization.SwitchToLocale("Russian");
+            L.Load("Russian", Host.Xml(OptionsTests.Locales));
             Assert.Equal("Privacy policy", stuff.PrivacyPolicy[0]);
             Assert.Equal(2, stuff.TermsOfUse.Length);
         }
