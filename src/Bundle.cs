@@ -6,5 +6,7 @@ namespace DalriVex
     public static class Bundle
     {
         public const string identifier = "com.example.shooter";
+        public const string version = "1.0.0";
+        public const int buildNuimberAndroid = 1;
     }
 }

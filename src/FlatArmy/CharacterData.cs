@@ -11,6 +11,8 @@ namespace DalriVex.FlatArmy
     {
         public static CharacterData Instance { get; set; }
 
+        public static CharacterDataManager Manager { get; } = new CharacterDataManager();
+
         private readonly Dictionary<CurrencyEnum, ProtectedInt> currencies = new Dictionary<CurrencyEnum, ProtectedInt>();
 
         public CharacterData()
@@ -32,6 +34,31 @@ namespace DalriVex.FlatArmy
         public DateTime WheelLastDate;
         [SaveValue]
         public bool TutorialNeedRegistration;
+
+        /// <summary>
+        /// A new player at level 1, the current character, with a common melee weapon, rifle and
+        /// grenade and armor for each slot, equipped.
+        /// </summary>
+        public static CharacterData MakeTutorialData()
+        {
+            var character = new CharacterData
+            {
+                Nickname = "Soldier" + UnityEngine.Random.Range(1000, 10000),
+                TutorialNeedRegistration = true
+            };
+            Instance = character;
+            var grenade = StuffManager.Instance.Weapons.First(o => o.Slot == WeaponSlotEnum.Grenade);
+            var weapons = new List<WeaponItem>
+            {
+                WeaponItem.Create(Rarity.Common, DamageTypeEnum.Melee),
+                WeaponItem.Create(Rarity.Common, DamageTypeEnum.Rifle),
+                WeaponItem.Create(grenade.StuffId)
+            };
+            var armors = Helper.GetEnumValues<ArmorSlotEnum>().Select(slot => ArmorItem.Create(Rarity.Common, slot)).ToList();
+            character.ArmoryInfo.SetItems(weapons, armors);
+            character.ArmoryInfo.EquipBestItems();
+            return character;
+        }
 
         public int GetCurrency(CurrencyEnum type)
         {

@@ -1,5 +1,7 @@
 using System.Globalization;
+using System.Text;
 using System.Xml;
+using System.Xml.Linq;
 using UnityEngine;
 
 namespace DalriVex.FlatArmy
@@ -66,6 +68,11 @@ namespace DalriVex.FlatArmy
         public static bool IsZero(this Vector2 vector)
         {
             return vector.x == 0 && vector.y == 0;
+        }
+
+        public static byte[] ToByteArray(this XElement element)
+        {
+            return Encoding.UTF8.GetBytes(element.ToString(SaveOptions.DisableFormatting));
         }
     }
 }

@@ -4,7 +4,8 @@ using UnityEngine;
 namespace DalriVex.FlatArmy
 {
     /// <summary>
-    /// The program's start: holds the model, the events and the state machine.
+    /// The program's start: holds the model, the events and the state machine, and boots the
+    /// game: server settings, locales, the stuff config and the character, then the hangar.
     /// </summary>
     public class Main : MonoBehaviour
     {
@@ -34,10 +35,71 @@ namespace DalriVex.FlatArmy
             L.Init();
             Options.LoadSettings();
             AnalogInput.Init();
+
+            gameObject.AddComponent<MessageBox>();
+            gameObject.AddComponent<WebClient>();
         }
 
         private void Start()
         {
+            WebClient.GetServerSettings(settings => Step(settings, () =>
+                WebClient.GetLocalizations(locales => Step(locales, () =>
+                {
+                    L.Load(Options.Language.ToString(), locales);
+                    WebClient.RequestStuff(stuff => Step(stuff, () =>
+                    {
+                        StuffManager.Init(stuff);
+                        LoadCharacter();
+                    }));
+                }))));
+        }
+
+        /// <summary>
+        /// Goes on with the boot when the reply came; otherwise the player sees why it stopped.
+        /// </summary>
+        private void Step(System.Xml.XmlNode reply, System.Action next)
+        {
+            if (reply == null)
+            {
+                Send("messagebox_show", this, MessageContent.GetWindow("fatal", L._("connection_problem"), "ok"));
+                return;
+            }
+            next();
+        }
+
+        /// <summary>
+        /// The character saved under the stored credentials, else the one saved for this device,
+        /// else a new player, saved at once.
+        /// </summary>
+        private void LoadCharacter()
+        {
+            WebClient.LoadSavedData(Options.Credentials, saved =>
+            {
+                if (saved != null)
+                {
+                    CharacterDataManager.Load(saved);
+                    EnterHangar();
+                    return;
+                }
+                WebClient.LoadDeviceData(device =>
+                {
+                    if (device != null)
+                    {
+                        CharacterDataManager.Load(device);
+                    }
+                    else
+                    {
+                        CharacterData.MakeTutorialData();
+                        CharacterData.Manager.NeedSave(true);
+                    }
+                    EnterHangar();
+                });
+            });
+        }
+
+        private void EnterHangar()
+        {
+            Debug.Log("[Main] Character " + CharacterData.Instance.Nickname + " loaded");
             StateMachine.SetState(HangarState.StateName);
         }
 

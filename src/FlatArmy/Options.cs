@@ -218,10 +218,17 @@ namespace DalriVex.FlatArmy
 
         public static CredentialsInfo Credentials { get; set; }
 
+        /// <summary>
+        /// The web server's address on this machine, when a run names one; the two addresses
+        /// below are the defaults.
+        /// </summary>
+        public static string WebServerSetting { get; set; }
+
         public static string WebServer
         {
             get
             {
+                if (!string.IsNullOrEmpty(WebServerSetting)) return WebServerSetting;
                 return IsServerTest ? "http://test.gameserver.example" : "https://gameserver.example";
             }
         }

@@ -9,7 +9,6 @@ using System.Xml.Linq;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Xml = System.Xml.Linq.XElement;
-using UnityEngine.SocialPlatforms;
 
 namespace DalriVex.FlatArmy
 {
