@@ -11,5 +11,10 @@ namespace DalriVex.Center
         {
             Debug.LogFormat("[Analytics] {0} / {1} / {2}", category, action, label);
         }
+
+        public static void LogIAP(Prime31.IAPProduct product, string orderId, string zone)
+        {
+            Debug.LogFormat("[Analytics] IAP {0} {1} {2} / {3} / {4}", product.productId, product.price, product.currencyCode, orderId, zone);
+        }
     }
 }

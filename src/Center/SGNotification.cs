@@ -28,7 +28,7 @@ namespace DalriVex.Center
 		/// example, with defaultIndex 100 the first call schedules id 101 and the next cancels 101
 		/// and schedules 102. The stored value equalling defaultIndex means nothing is pending.
 		/// </summary>
-		public static void UpdateNotification(string key, string text, TimeSpan delay, int defaultIndex)
+		public static void UpdateNotification(string key, string text, TimeSpan delay, int defaultIndex = 0)
 		{
             int notificationIndex = PlayerPrefs.GetInt(key, defaultIndex);
             if (notificationIndex != defaultIndex)

@@ -36,6 +36,10 @@ namespace DalriVex.FlatArmy
             Options.LoadSettings();
             AnalogInput.Init();
 
+            gameObject.AddComponent<Center.SGCenter>();
+            gameObject.AddComponent<Center.SGNotification>();
+            gameObject.AddComponent<Center.SGStoreGameServices>();
+            gameObject.AddComponent<Center.SGIAP>();
             gameObject.AddComponent<MessageBox>();
             gameObject.AddComponent<WebClient>();
         }

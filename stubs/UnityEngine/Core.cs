@@ -178,7 +178,7 @@ namespace UnityEngine
 
         private static byte ToByte(float f)
         {
-            return (byte)Mathf.RoundToInt(Mathf.Clamp01(f) * 255f);
+            return (byte)(Mathf.Clamp01(f) * 255f);
         }
     }
 }
