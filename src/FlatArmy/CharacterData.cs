@@ -97,7 +97,8 @@ namespace DalriVex.FlatArmy
         }
 
         /// <summary>
-        /// A currency, a part, or a weapon or armor, which joins the armory.
+        /// A currency, a part, or a weapon or armor, which joins the armory and marks its type new
+        /// on the inventory screen.
         /// </summary>
         public void AddRewardItem(IRewardItem item)
         {
@@ -112,11 +113,20 @@ namespace DalriVex.FlatArmy
             if (item is WeaponItem)
             {
                 ArmoryInfo.Add((WeaponItem)item);
+                MarkNew(EquipSelector.Fields.NewWeaponsList, ((WeaponItem)item).StuffWeapon.DamageType);
             }
             if (item is ArmorItem)
             {
                 ArmoryInfo.Add((ArmorItem)item);
+                MarkNew(EquipSelector.Fields.NewArmorList, ((ArmorItem)item).StuffArmor.Slot);
             }
+        }
+
+        private static void MarkNew<T>(string dataName, T type)
+        {
+            var list = new List<T>(Main.Instance.Data.Get<List<T>>(dataName, new List<T>()));
+            list.AddNewOnly(type);
+            Main.Instance.Data.Set(dataName, list);
         }
     }
 }

@@ -81,7 +81,7 @@ namespace DalriVex.FlatArmy
 			}
 		}
 
-		public ListItem Clone(string itemName, Sprite icon)
+		public ListItem Clone(string itemName, Sprite icon = null)
 		{
 			var l = Instantiate<ListItem>(this);
 			// Places the clone next to the template under the same parent.

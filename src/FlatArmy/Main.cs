@@ -17,6 +17,11 @@ namespace DalriVex.FlatArmy
 
         public StateMachine StateMachine { get; private set; }
 
+        public void PanelSelect(PanelEnum panel)
+        {
+            Data.Set("panel", panel);
+        }
+
         public static void Send(string name, object sender, params object[] args)
         {
             Instance.Events.Invoke(name, sender, args);
@@ -35,12 +40,14 @@ namespace DalriVex.FlatArmy
             L.Init();
             Options.LoadSettings();
             AnalogInput.Init();
+            EffectPool.Init();
 
             gameObject.AddComponent<Center.SGCenter>();
             gameObject.AddComponent<Center.SGNotification>();
             gameObject.AddComponent<Center.SGStoreGameServices>();
             gameObject.AddComponent<Center.SGIAP>();
             gameObject.AddComponent<MessageBox>();
+            gameObject.AddComponent<HangarWindowManager>();
             gameObject.AddComponent<WebClient>();
         }
 

@@ -81,6 +81,20 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public float spatialBlend;
+        public float pitch = 1f;
+        public float minDistance = 1f;
+        public float maxDistance = 500f;
+        public AudioRolloffMode rolloffMode;
+
+        /// <summary>
+        /// The clips played as one-shots, in order, so a run can read what sounded.
+        /// </summary>
+        public readonly System.Collections.Generic.List<AudioClip> OneShots = new System.Collections.Generic.List<AudioClip>();
+
+        public void PlayOneShot(AudioClip clip)
+        {
+            OneShots.Add(clip);
+        }
 
         public bool isPlaying { get; private set; }
 
@@ -167,5 +181,26 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class HideInInspector : Attribute
     {
+    }
+}
+
+namespace UnityEngine
+{
+    public enum AudioRolloffMode
+    {
+        Logarithmic,
+        Linear
+    }
+
+    /// <summary>
+    /// Holds the triggers that are set, as the state machine would read them.
+    /// </summary>
+    public class Animator : Behaviour
+    {
+        private readonly System.Collections.Generic.HashSet<string> triggers = new System.Collections.Generic.HashSet<string>();
+
+        public void SetTrigger(string name) { triggers.Add(name); }
+        public void ResetTrigger(string name) { triggers.Remove(name); }
+        public bool IsTriggerSet(string name) { return triggers.Contains(name); }
     }
 }

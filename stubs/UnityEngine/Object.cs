@@ -71,6 +71,11 @@ namespace UnityEngine
             return name;
         }
 
+        public int GetInstanceID()
+        {
+            return GetHashCode();
+        }
+
         private static bool IsNull(Object o)
         {
             return ReferenceEquals(o, null) || o.destroyed;

@@ -71,6 +71,14 @@ namespace UnityEngine
             return placeholder;
         }
 
+        /// <summary>
+        /// Art is not on this machine, so a folder of it holds nothing.
+        /// </summary>
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            return systemTypeInstance == typeof(TextAsset) ? LoadAll(path) : new Object[0];
+        }
+
         public static Object[] LoadAll(string path)
         {
             string folder = Path.Combine(Root, path);
