@@ -157,7 +157,7 @@ namespace DalriVex.FlatArmy
 					using (var writer = new BinaryWriter(m))
 					{
 						writer.Write((byte)newP.Level);
-						writer.Write((float)newP.AccuracyModifierTotal);
+						writer.Write((float)newP.AccuracyModifier);
 						writer.Write((float)newP.RateOfFireModifier);
 						writer.Write((float)newP.DpsModifier);
 						// Written without a cast, so this field's width must stay equal to the
@@ -272,7 +272,7 @@ namespace DalriVex.FlatArmy
 					using (var reader = new BinaryReader(m))
 					{
 						int Level = reader.ReadByte();
-						float AccuracyModifierTotal = reader.ReadSingle();
+						float AccuracyModifier = reader.ReadSingle();
 						float RateOfFireModifier = reader.ReadSingle();
 						float DpsModifier = reader.ReadSingle();
 						int StuffId = reader.ReadInt32();
@@ -284,7 +284,7 @@ namespace DalriVex.FlatArmy
 							Debug.LogError("Can't find weapon with id " + StuffId);
 							return null;
 						}
-						WeaponItem newWeapon =  new WeaponItem(StuffId, Level, AccuracyModifierTotal, RateOfFireModifier, DpsModifier, upgrades);
+						WeaponItem newWeapon =  new WeaponItem(StuffId, Level, AccuracyModifier, RateOfFireModifier, DpsModifier, upgrades);
 						
 						
 						return newWeapon;

@@ -17,6 +17,18 @@ namespace DalriVex.FlatArmy
 
         public StateMachine StateMachine { get; private set; }
 
+        public OnlineClientManager Online { get; private set; }
+
+        public Client PhotonClient
+        {
+            get { return Online.PhotonClient; }
+        }
+
+        /// <summary>
+        /// Offline mode is chosen by the match flow, which is not in this code.
+        /// </summary>
+        public bool IsOfflineMode { get; set; }
+
         public void PanelSelect(PanelEnum panel)
         {
             Data.Set("panel", panel);
@@ -41,6 +53,7 @@ namespace DalriVex.FlatArmy
             Options.LoadSettings();
             AnalogInput.Init();
             EffectPool.Init();
+            CustomTypes.Register();
 
             gameObject.AddComponent<Center.SGCenter>();
             gameObject.AddComponent<Center.SGNotification>();
@@ -48,6 +61,7 @@ namespace DalriVex.FlatArmy
             gameObject.AddComponent<Center.SGIAP>();
             gameObject.AddComponent<MessageBox>();
             gameObject.AddComponent<HangarWindowManager>();
+            Online = gameObject.AddComponent<OnlineClientManager>();
             gameObject.AddComponent<WebClient>();
         }
 
@@ -112,6 +126,7 @@ namespace DalriVex.FlatArmy
         {
             Debug.Log("[Main] Character " + CharacterData.Instance.Nickname + " loaded");
             StateMachine.SetState(HangarState.StateName);
+            Online.ReInitClient();
         }
 
         private void Update()

@@ -4,13 +4,11 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Timers;
 using System.Threading;
-using UniRx;
 using ExitGames.Client.Photon.LoadBalancing;
 using System.Net;
 
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
-using DalriVex.Utils;
 using DalriVex.Center;
 
 namespace DalriVex.FlatArmy

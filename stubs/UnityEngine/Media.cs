@@ -85,6 +85,8 @@ namespace UnityEngine
         public float minDistance = 1f;
         public float maxDistance = 500f;
         public AudioRolloffMode rolloffMode;
+        public bool playOnAwake = true;
+        public bool ignoreListenerVolume;
 
         /// <summary>
         /// The clips played as one-shots, in order, so a run can read what sounded.
@@ -189,7 +191,8 @@ namespace UnityEngine
     public enum AudioRolloffMode
     {
         Logarithmic,
-        Linear
+        Linear,
+        Custom
     }
 
     /// <summary>
