@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.Chat;
-using Facebook.Unity;
-using Loader;
 using DalriVex.FSM;
 using UnityEngine;
 
@@ -321,6 +319,16 @@ namespace DalriVex.FlatArmy
         public void OnGetMessages(string channelName, string[] senders, object[] messages)
         {
             Debug.Log("[ChatManager] OnGetMessages from " + channelName + " : " + messages.Last<object>().ToString());
+            // Text on the squad's channel is shown on the squad panel.
+            SquadGameInfo squad = Main.Instance.Data.Get<SquadGameInfo>("squad_setup_game_info");
+            for (int i = 0; squad != null && squad.ChannelName == channelName && i < messages.Length; i++)
+            {
+                var text = messages[i] as PrivateMessage;
+                if (text != null && text.Type == PrivateMessage.TypeEnum.Text)
+                {
+                    Main.Send("squad_setup_chat_event", this, new ChatMessageLine { Sender = senders[i], Message = (string)text.Message, Color = Color.white });
+                }
+            }
             // Handlers bound by channel name receive two arguments: the senders array and the
             // messages array, in matching order.
             channelsEventManager.Invoke(channelName, null, new object[]

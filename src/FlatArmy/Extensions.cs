@@ -65,6 +65,16 @@ namespace DalriVex.FlatArmy
             transform.localScale = Vector3.one;
         }
 
+        /// <summary>
+        /// A copy beside the original, under the same parent, shown or hidden.
+        /// </summary>
+        public static T Clone<T>(this T original, bool active) where T : Component
+        {
+            T copy = Object.Instantiate(original, original.transform.parent);
+            copy.gameObject.SetActive(active);
+            return copy;
+        }
+
         public static bool IsZero(this Vector2 vector)
         {
             return vector.x == 0 && vector.y == 0;

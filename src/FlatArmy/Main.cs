@@ -19,6 +19,8 @@ namespace DalriVex.FlatArmy
 
         public OnlineClientManager Online { get; private set; }
 
+        public ChatManager Chat { get; private set; }
+
         public Client PhotonClient
         {
             get { return Online.PhotonClient; }
@@ -62,6 +64,7 @@ namespace DalriVex.FlatArmy
             gameObject.AddComponent<MessageBox>();
             gameObject.AddComponent<HangarWindowManager>();
             Online = gameObject.AddComponent<OnlineClientManager>();
+            Chat = gameObject.AddComponent<ChatManager>();
             gameObject.AddComponent<WebClient>();
         }
 
@@ -125,6 +128,7 @@ namespace DalriVex.FlatArmy
         private void EnterHangar()
         {
             Debug.Log("[Main] Character " + CharacterData.Instance.Nickname + " loaded");
+            Chat.Connect();
             StateMachine.SetState(HangarState.StateName);
             Online.ReInitClient();
         }
