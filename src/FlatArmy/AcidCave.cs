@@ -191,7 +191,7 @@ namespace DalriVex.FlatArmy
                         {
                             // Damage is attributed to the first player on the button, or null when
                             // nobody is on it.
-                            player.TakeDamage(playersOnButton.FirstOrDefault(), Vector3.zero, 0.1f, DamageTypeEnum.Acid);
+                            player.TakeDamage(playersOnButton.FirstOrDefault(), Vector3.zero, 0.1f, DamageTypeEnum.Accident);
                         }
                     }
                 }

@@ -29,7 +29,7 @@ namespace DalriVex.FlatArmy
                 var damage = obj.GetComponent<DamageBody>();
                 if (damage != null)
                 {
-                    damage.Player.TakeDamage(null, direction, 10, DamageTypeEnum.Acid);
+                    damage.Player.TakeDamage(null, direction, 10, DamageTypeEnum.Accident);
                 }
             }
         }

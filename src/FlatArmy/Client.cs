@@ -22,6 +22,10 @@ namespace DalriVex.FlatArmy
             AppId = Constants.photonAppId;
         }
 
+        public LocalPlayer LocalPlayer { get; set; }
+
+        public List<BasePlayer> Players { get; } = new List<BasePlayer>();
+
         public bool IsServersRecived
         {
             get { return AvailableRegions != null; }

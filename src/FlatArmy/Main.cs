@@ -55,6 +55,7 @@ namespace DalriVex.FlatArmy
             Options.LoadSettings();
             AnalogInput.Init();
             EffectPool.Init();
+            BulletPool.Init();
             CustomTypes.Register();
 
             gameObject.AddComponent<Center.SGCenter>();

@@ -77,6 +77,11 @@ namespace UnityEngine
         {
             return min + (max - min) * value;
         }
+
+        public static Color ColorHSV()
+        {
+            return new Color(value, value, value);
+        }
     }
 
     public enum LogType

@@ -250,6 +250,21 @@ namespace UnityEngine
             return default(T);
         }
 
+        /// <summary>
+        /// Calls the named method, of any visibility, on every behaviour of this object.
+        /// </summary>
+        public void SendMessage(string methodName, object value)
+        {
+            foreach (MonoBehaviour b in components.OfType<MonoBehaviour>().ToArray())
+            {
+                System.Reflection.MethodInfo method = b.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (method != null)
+                {
+                    method.Invoke(b, new[] { value });
+                }
+            }
+        }
+
         public bool CompareTag(string other)
         {
             return tag == other;

@@ -35,6 +35,18 @@ namespace UnityEngine
     public class Material : Object
     {
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+
+        public void SetColor(string propertyName, Color value)
+        {
+            colors[propertyName] = value;
+        }
+
+        public Color GetColor(string propertyName)
+        {
+            Color value;
+            return colors.TryGetValue(propertyName, out value) ? value : Color.clear;
+        }
 
         public Material(Shader shader)
         {
@@ -62,9 +74,19 @@ namespace UnityEngine
         public bool enabled = true;
         public Material sharedMaterial;
 
+        /// <summary>
+        /// A renderer always has a material: a new one is made for a renderer without.
+        /// </summary>
         public Material material
         {
-            get { return sharedMaterial; }
+            get
+            {
+                if (sharedMaterial == null)
+                {
+                    sharedMaterial = new Material((Shader)null);
+                }
+                return sharedMaterial;
+            }
             set { sharedMaterial = value; }
         }
     }
@@ -86,6 +108,7 @@ namespace UnityEngine
         public float maxDistance = 500f;
         public AudioRolloffMode rolloffMode;
         public bool playOnAwake = true;
+        public bool loop;
         public bool ignoreListenerVolume;
 
         /// <summary>

@@ -224,11 +224,21 @@ namespace UnityEngine
             return LookRotation(forward, Vector3.up);
         }
 
+        public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
+        {
+            return FromTo(fromDirection, toDirection);
+        }
+
         private static Quaternion FromTo(Vector3 from, Vector3 to)
         {
             Vector3 axis = Vector3.Cross(from, to);
             float angle = Mathf.Acos(Mathf.Clamp(Vector3.Dot(from.normalized, to.normalized), -1, 1)) * Mathf.Rad2Deg;
-            return axis.sqrMagnitude < 1e-10f ? (angle > 90 ? AngleAxis(180, Vector3.up) : identity) : AngleAxis(angle, axis);
+            if (axis.sqrMagnitude < 1e-10f)
+            {
+                Vector3 side = Vector3.Cross(from, Vector3.forward);
+                return angle < 90 ? identity : AngleAxis(180, side.sqrMagnitude < 1e-10f ? Vector3.up : side);
+            }
+            return AngleAxis(angle, axis);
         }
 
         public static Quaternion Inverse(Quaternion q)
