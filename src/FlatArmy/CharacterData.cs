@@ -34,6 +34,47 @@ namespace DalriVex.FlatArmy
         public DateTime WheelLastDate;
         [SaveValue]
         public bool TutorialNeedRegistration;
+        [SaveValue]
+        public bool TutorialCompletePerk;
+        [SaveValue]
+        public bool TutorialCompleteCraft;
+        [SaveValue]
+        public string SupportId;
+
+        public const float EloFactor = 32;
+
+        /// <summary>
+        /// The end of a match, from the players sorted best first: the place is the local
+        /// player's position; keys are one per player placed below; the Elo change is
+        /// EloFactor * (result - expected), the result running from 1 for first to 0 for last and
+        /// the expected result 1 / (1 + 10^((roomElo - Elo) / 400)), the new Elo kept within 0 and
+        /// Constants.maxElo; the experience is 25 per player not placed above, and a level takes
+        /// 100 * level experience, LevelProgress holding the share of the current level gained.
+        /// </summary>
+        public void ApplyCombatStats(EndGameStat stat)
+        {
+            int count = stat.players.Count;
+            EndGamePlayerStat local = stat.localPlayer;
+            local.place = stat.players.IndexOf(local) + 1;
+            local.keys = count - local.place;
+
+            float result = count > 1 ? (count - local.place) / (float)(count - 1) : 1f;
+            float expected = 1f / (1f + UnityEngine.Mathf.Pow(10f, (stat.roomElo - Rating.Elo) / 400f));
+            float newElo = UnityEngine.Mathf.Clamp(Rating.Elo + EloFactor * (result - expected), 0, Constants.maxElo);
+            local.eloChange = newElo - Rating.Elo;
+            Rating.Elo = newElo;
+            stat.newElo = newElo;
+
+            stat.expChange = 25 * (count - local.place + 1);
+            float experience = LevelProgress * 100 * Level + stat.expChange;
+            while (experience >= 100 * Level)
+            {
+                experience -= 100 * Level;
+                Level++;
+            }
+            LevelProgress = experience / (100 * Level);
+            stat.newLevel = Level;
+        }
 
         /// <summary>
         /// A new player at level 1, the current character, with a common melee weapon, rifle and

@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DalriVex.Battle;
-using DalriVex.Hangar;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using DalriVex.Tutorial;
 using DalriVex.FlatArmy;
 using System.Linq;
 
@@ -208,7 +205,7 @@ namespace DalriVex.FlatArmy
 					CharacterData.Instance.ChangeInventoryItemsAmount (item);
 				}
 
-				var reward = isWeapons ? (IRewardItem)WeaponItem.Create(rarity, DamageTypeEnum.Undefined) : ArmorItem.Create(rarity);
+				var reward = isWeapons ? (IRewardItem)WeaponItem.Create(rarity, DamageTypeEnum.Unknown) : ArmorItem.Create(rarity);
 				CharacterData.Instance.AddRewardItem(reward);
 				tagsCraft += tagsNeed;
 				// Accumulates the first upgrade price of each crafted item for the report.
@@ -225,7 +222,7 @@ namespace DalriVex.FlatArmy
 			stat.killstreak = UnityEngine.Random.Range(3, 10);
 			stat.headshots = UnityEngine.Random.Range(3, 5);
 			stat.assists = UnityEngine.Random.Range(10, 20);
-			stat.gameType = Gamemodes.GameRoom.GameTypeEnum.Deathmatch;
+			stat.gameType = GameRoom.GameTypeEnum.Deathmatch;
 
 			stat.localPlayer = new EndGamePlayerStat();
 			stat.localPlayer.nickname = CharacterData.Instance.Nickname;
