@@ -83,7 +83,7 @@ namespace DalriVex.FlatArmy
         /// </summary>
         public static InventoryItem GenerateRequired(Rarity rarity, bool isWeapon)
         {
-            return CraftParts(rarity, isWeapon).OrderBy(o => Random.value).OrderBy(o => CharacterData.Instance.GetInventoryItemsAmount(o)).First();
+            return CraftParts(rarity, isWeapon).OrderBy(o => CharacterData.Instance.GetInventoryItemsAmount(o)).ThenBy(o => Random.value).First();
         }
     }
 

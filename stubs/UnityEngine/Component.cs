@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -99,38 +100,37 @@ namespace UnityEngine
             }
         }
 
-        private static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> messages = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
+        private static readonly Dictionary<Tuple<Type, string, int>, MethodInfo> messages = new Dictionary<Tuple<Type, string, int>, MethodInfo>();
 
-        internal static MethodInfo FindMessage(Type type, string methodName)
+        /// <summary>
+        /// The method of that name taking that many arguments, the most derived one first.
+        /// </summary>
+        private static MethodInfo FindMessage(Type type, string methodName, int argumentCount)
         {
-            var key = new KeyValuePair<Type, string>(type, methodName);
+            var key = Tuple.Create(type, methodName, argumentCount);
             MethodInfo method;
             if (!messages.TryGetValue(key, out method))
             {
                 for (Type t = type; t != null && method == null; t = t.BaseType)
                 {
-                    method = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                    method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == argumentCount);
                 }
                 messages[key] = method;
             }
             return method;
         }
 
-        internal bool HasMessage(string methodName)
+        internal void SendMessageToSelf(string methodName, params object[] args)
         {
-            return FindMessage(GetType(), methodName) != null;
-        }
-
-        internal void SendMessageToSelf(string methodName)
-        {
-            MethodInfo method = FindMessage(GetType(), methodName);
+            MethodInfo method = FindMessage(GetType(), methodName, args.Length);
             if (method == null)
             {
                 return;
             }
             try
             {
-                object result = method.Invoke(this, null);
+                object result = method.Invoke(this, args);
                 if (result is IEnumerator && this is MonoBehaviour)
                 {
                     ((MonoBehaviour)this).StartCoroutine((IEnumerator)result);

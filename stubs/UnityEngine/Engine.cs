@@ -81,10 +81,9 @@ namespace UnityEngine
             foreach (MonoBehaviour b in behaviours)
             {
                 Camera camera = b.GetComponent<Camera>();
-                System.Reflection.MethodInfo method = b.GetType().GetMethod("OnRenderImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-                if (method != null && camera != null && camera.enabled && IsLive(b) && b.started)
+                if (camera != null && camera.enabled && IsLive(b) && b.started)
                 {
-                    method.Invoke(b, new object[] { new RenderTexture(), null });
+                    b.SendMessageToSelf("OnRenderImage", new RenderTexture(), null);
                 }
             }
         }

@@ -257,11 +257,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour b in components.OfType<MonoBehaviour>().ToArray())
             {
-                System.Reflection.MethodInfo method = b.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-                if (method != null)
-                {
-                    method.Invoke(b, new[] { value });
-                }
+                b.SendMessageToSelf(methodName, value);
             }
         }
 
