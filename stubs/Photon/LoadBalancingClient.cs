@@ -150,7 +150,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 
         public bool ConnectToRegionMaster(string region)
         {
-            if (!CanConnect)
+            if (!CanConnect || region == null || !PhotonCloud.Regions.ContainsKey(region))
             {
                 return false;
             }

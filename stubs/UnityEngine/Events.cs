@@ -7,7 +7,14 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public class UnityEvent
+    /// <summary>
+    /// The listeners added at run time belong to this event alone: a clone gets an empty one.
+    /// </summary>
+    public abstract class UnityEventBase
+    {
+    }
+
+    public class UnityEvent : UnityEventBase
     {
         private readonly List<UnityAction> listeners = new List<UnityAction>();
 
@@ -24,7 +31,7 @@ namespace UnityEngine.Events
         }
     }
 
-    public class UnityEvent<T0>
+    public class UnityEvent<T0> : UnityEventBase
     {
         private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 

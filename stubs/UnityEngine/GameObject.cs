@@ -182,10 +182,15 @@ namespace UnityEngine
 
         internal void RemoveComponent(Component component)
         {
-            if (component is MonoBehaviour)
+            var behaviour = component as MonoBehaviour;
+            if (behaviour != null)
             {
-                ((MonoBehaviour)component).StopAllCoroutines();
-                ((MonoBehaviour)component).SendMessageToSelf("OnDestroy");
+                behaviour.StopAllCoroutines();
+                if (behaviour.awoken && behaviour.enabled && activeInHierarchy)
+                {
+                    behaviour.SendMessageToSelf("OnDisable");
+                }
+                behaviour.SendMessageToSelf("OnDestroy");
             }
             component.destroyed = true;
             components.Remove(component);

@@ -53,6 +53,14 @@ namespace UnityEngine
             this.shader = shader;
         }
 
+        public Material(Material source)
+        {
+            shader = source.shader;
+            color = source.color;
+            floats = new Dictionary<string, float>(source.floats);
+            colors = new Dictionary<string, Color>(source.colors);
+        }
+
         public Shader shader;
         public HideFlags hideFlags;
         public Color color = Color.white;
@@ -73,21 +81,24 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material sharedMaterial;
+        private Material ownMaterial;
 
         /// <summary>
-        /// A renderer always has a material: a new one is made for a renderer without.
+        /// The first read gives the renderer its own copy of the shared material (a new one for a
+        /// renderer without).
         /// </summary>
         public Material material
         {
             get
             {
-                if (sharedMaterial == null)
+                if (ownMaterial == null || ownMaterial != sharedMaterial)
                 {
-                    sharedMaterial = new Material((Shader)null);
+                    ownMaterial = sharedMaterial == null ? new Material((Shader)null) : new Material(sharedMaterial);
+                    sharedMaterial = ownMaterial;
                 }
-                return sharedMaterial;
+                return ownMaterial;
             }
-            set { sharedMaterial = value; }
+            set { sharedMaterial = ownMaterial = value; }
         }
     }
 

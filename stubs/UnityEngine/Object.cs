@@ -239,6 +239,10 @@ namespace UnityEngine
                 Object mapped;
                 return map.TryGetValue(unityObject, out mapped) ? mapped : value;
             }
+            if (value is Events.UnityEventBase)
+            {
+                return Activator.CreateInstance(value.GetType());
+            }
             Array array = value as Array;
             if (array != null)
             {

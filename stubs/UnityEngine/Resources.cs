@@ -72,11 +72,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Art is not on this machine, so a folder of it holds nothing.
+        /// Art is not on this machine, so a folder of it holds one blank placeholder.
         /// </summary>
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
-            return systemTypeInstance == typeof(TextAsset) ? LoadAll(path) : new Object[0];
+            return systemTypeInstance == typeof(TextAsset) ? LoadAll(path) : new[] { Load(path, systemTypeInstance) };
         }
 
         public static Object[] LoadAll(string path)

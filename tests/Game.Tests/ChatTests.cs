@@ -85,6 +85,10 @@ namespace Game.Tests
             Pump((a, ann), (b, bob));
             Assert.Empty(statuses);
             Assert.Equal(new[] { "bob", "cid" }, a.Friends.Select(f => f.Nickname).OrderBy(n => n));
+
+            Object.Destroy(b.gameObject);
+            Assert.False(b.IsConnected);
+            Assert.False(ChatServer.users.ContainsKey("bob"));
         }
 
         [Fact]

@@ -128,6 +128,14 @@ namespace Game.Tests
             }
 
             Assert.Equal(("[7] ann", "1535", "Ann A."), (info.NicknameText.text, info.EloText.text, info.FbNameText.text));
+
+            var invited = new List<string>();
+            Host.Get<Button>(info, "Btn").transform.SetParent(info.transform);
+            FriendInfo second = UnityEngine.Object.Instantiate(info);
+            info.SetupButton("invite", () => invited.Add("ann"));
+            second.SetupButton("invite", () => invited.Add("bob"));
+            Host.Get<Button>(info, "Btn").onClick.Invoke();
+            Assert.Equal(new[] { "ann" }, invited);
             Assert.Equal(new[]
             {
                 (Color.gray, L._("player_offline")), (Color.gray, L._("player_offline")), (Color.white, L._("player_inlobby")),
@@ -171,6 +179,10 @@ namespace Game.Tests
             Assert.Equal(strongRifle.DPS.ToString("0"), shown[0].mainValue.text);
             Assert.True(shown[1].equippedMark.activeSelf);
             Assert.True(shown[1].selectionImage.activeSelf);
+            shown[0].GetComponent<Button>().onClick.Invoke();
+            Assert.Same(strongRifle, main.Data.Get("current_selected_item"));
+            shown[1].GetComponent<Button>().onClick.Invoke();
+            Assert.Same(rifle, main.Data.Get("current_selected_item"));
             Assert.False(slots.Single(s => s.Key == ArmorSlotEnum.Legs).Toggle.interactable);
             Assert.True(mechs.Single(m => m.Key == DamageTypeEnum.Sniper).GlowImage.activeSelf);
             Assert.True(main.Data.GetBool(ButtonControl.GetBlinkKey("armory")));

@@ -176,6 +176,10 @@ namespace Game.Tests
             Engine.Run(0.4f);
             Assert.False(first.activeSelf);
             Assert.Same(first, EffectPool.Instance.GetFreeInstance(decal));
+            int spawned = pool.childCount;
+            EffectPool.Instance.SpawnBloodOnWall(new Vector2(5, 5));
+            Assert.Equal(spawned + 1, pool.childCount);
+            Assert.Equal(new Vector3(5, 5, 6), pool.GetChild(spawned).position);
 
             var speaker = new GameObject("speaker");
             var clip = new AudioClip();
@@ -281,6 +285,8 @@ namespace Game.Tests
             Assert.True(arrow.GetComponent<Renderer>().enabled);
             Assert.InRange(arrow.transform.position.x, 1f, 3.5f);
             Assert.Equal(Vector3.left.x, arrow.transform.up.x, 3);
+            IngameArrowPointer other = Object.Instantiate(arrow);
+            Assert.NotSame(arrow.GetComponent<Renderer>().sharedMaterial, other.GetComponent<Renderer>().sharedMaterial);
         }
     }
 }

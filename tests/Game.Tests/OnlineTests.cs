@@ -57,6 +57,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RefusedNameServerStepIsRetriedWithoutARegion()
+        {
+            var logged = new List<LogType>();
+            Application.LogCallback log = (text, stack, type) => logged.Add(type);
+            Application.logMessageReceived += log;
+            try
+            {
+                PhotonCloud.FailStep(ClientState.ConnectingToNameServer);
+                Main main = Host.StartMain();
+                Assert.True(Host.RunUntil(() => Ready(main), 15f));
+                Assert.DoesNotContain(LogType.Exception, logged);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+        }
+
+        [Fact]
         public void DroppedConnectionRejoinsTheLobby()
         {
             Main main = Host.StartMain();
