@@ -11,8 +11,46 @@ namespace DalriVex.FlatArmy
         FreeChest
     }
 
-    public static class ButtonControl
+    /// <summary>
+    /// A scene button: a click sends its name as an event. It is interactable while the model's
+    /// enabled key is true (an unset key counts as true), and its blink object shows while the
+    /// blink key is true.
+    /// </summary>
+    [RequireComponent(typeof(Button))]
+    public class ButtonControl : BaseBindableBehaviour
     {
+        public string buttonName = string.Empty;
+        public GameObject blink;
+
+        private Button button;
+
+        void Awake()
+        {
+            button = GetComponent<Button>();
+            button.onClick.AddListener(() => Main.Send(buttonName, this));
+        }
+
+        void Start()
+        {
+            BindChangeField(GetEnabledKey(buttonName), ChangeEnabled);
+            BindChangeField(GetBlinkKey(buttonName), ChangeBlink);
+            ChangeEnabled();
+            ChangeBlink();
+        }
+
+        private void ChangeEnabled()
+        {
+            button.interactable = Model.GetBool(GetEnabledKey(buttonName), true);
+        }
+
+        private void ChangeBlink()
+        {
+            if (blink != null)
+            {
+                blink.SetActive(Model.GetBool(GetBlinkKey(buttonName)));
+            }
+        }
+
         public static string GetEnabledKey(string name)
         {
             return name + "_enabled";

@@ -28,6 +28,18 @@ namespace UnityEngine.UI
     public class Button : Selectable
     {
         public UnityEvent onClick = new UnityEvent();
+
+        /// <summary>
+        /// A player's click, as the event system hands it on: only an active, interactable button
+        /// raises onClick.
+        /// </summary>
+        public void Press()
+        {
+            if (interactable && isActiveAndEnabled)
+            {
+                onClick.Invoke();
+            }
+        }
     }
 
     public class Toggle : Selectable

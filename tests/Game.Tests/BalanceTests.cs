@@ -21,8 +21,9 @@ namespace Game.Tests
             Application.logMessageReceived += log;
             try
             {
+                UnityEngine.UI.Button start = Host.Button("start_autoplay");
                 Engine.Frame(0.02f);
-                Main.Send("start_autoplay", null);
+                start.Press();
                 Assert.True(Host.RunUntil(() => logged.Any(l => l.StartsWith("tags need total")), 20f));
             }
             finally

@@ -129,10 +129,11 @@ namespace Game.Tests
             main.Chat.SubscribeChannel("squad_1");
             Engine.Run(0.1f);
 
+            Button send = Host.Button("squad_setup_chat_send_btn");
             main.Data.Set("squad_setup_chat_input", "hello");
-            Main.Send("squad_setup_chat_send_btn", null);
+            send.Press();
             Assert.Equal(string.Empty, main.Data.GetString("squad_setup_chat_input"));
-            Main.Send("squad_setup_chat_send_btn", null);
+            send.Press();
             Engine.Run(0.1f);
 
             var message = (PrivateMessage)Assert.Single(heard);

@@ -39,24 +39,31 @@ namespace Game.Tests
             Button chest = Ui<Button>("chest");
             chest.gameObject.AddComponent<Animator>();
             var control = Host.Make<FreeChestControl>(("chest", chest), ("itemCardPrefab", Card()), ("currencyCardPrefab", Card()), ("particles", new GameObject("particles")));
+            var blink = new GameObject("blink");
+            Button open = Host.Button("free_chest_button", blink);
+            Button background = Host.Button("free_chest_bg_button");
             Engine.Frame(0.02f);
 
-            Assert.False(main.Data.GetBool("free_chest_button_enabled"));
+            Assert.False(open.interactable);
+            Assert.False(blink.activeSelf);
             Assert.Matches("^03:5[89]:[0-5][0-9]$", main.Data.GetString("free_chest_timer"));
+            open.Press();
+            Assert.NotEqual(PanelEnum.FreeChest, main.Data.Get("panel"));
 
             character.WheelLastDate = DateTime.Now.AddHours(-5);
             Engine.Run(1.1f);
-            Assert.True(main.Data.GetBool("free_chest_button_enabled"));
-            Assert.True(main.Data.GetBool("free_chest_button_blink"));
+            Assert.True(open.interactable);
+            Assert.True(blink.activeSelf);
             Assert.Equal(string.Empty, main.Data.GetString("free_chest_timer"));
 
-            Main.Send("free_chest_button", null);
+            open.Press();
             Assert.Equal(PanelEnum.FreeChest, main.Data.Get("panel"));
             int before = Wealth(character);
-            chest.onClick.Invoke();
+            chest.Press();
             Assert.True(chest.GetComponent<Animator>().IsTriggerSet("open"));
             Assert.Equal(before, Wealth(character));
-            chest.onClick.Invoke();
+            chest.Press();
+            background.Press();
             Assert.Equal(PanelEnum.FreeChest, main.Data.Get("panel"));
             Engine.Run(0.5f);
             Assert.True(Wealth(character) > before);
@@ -64,12 +71,12 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => Host.Server.Players.Any(p => p.Data != null && p.Data.Contains(character.WheelLastDate.ToString("yyyy-MM-ddTHH:mm")))));
 
             Engine.Run(0.7f);
-            chest.onClick.Invoke();
+            chest.Press();
             Assert.Equal(PanelEnum.MainScreen, main.Data.Get("panel"));
 
             main.Data.Set("tutorial_in_progress", true);
             Engine.Run(1.1f);
-            Assert.False(main.Data.GetBool("free_chest_button_enabled"));
+            Assert.False(open.interactable);
             Assert.Equal(string.Empty, main.Data.GetString("free_chest_timer"));
         }
 
@@ -104,7 +111,7 @@ namespace Game.Tests
             Engine.Frame(0.02f);
             Assert.Equal(0, next.opened);
 
-            Main.Send(EloRewardWindow.Events.CloseEloRewardWindow, null);
+            Host.Button(EloRewardWindow.Events.CloseEloRewardWindow).Press();
             Assert.False(main.Data.GetBool(EloRewardWindow.Fields.EloRewardWindowState));
             Engine.Frame(0.02f);
             Assert.Equal(1, next.opened);
@@ -134,7 +141,7 @@ namespace Game.Tests
             FriendInfo second = UnityEngine.Object.Instantiate(info);
             info.SetupButton("invite", () => invited.Add("ann"));
             second.SetupButton("invite", () => invited.Add("bob"));
-            Host.Get<Button>(info, "Btn").onClick.Invoke();
+            Host.Get<Button>(info, "Btn").Press();
             Assert.Equal(new[] { "ann" }, invited);
             Assert.Equal(new[]
             {
@@ -179,9 +186,9 @@ namespace Game.Tests
             Assert.Equal(strongRifle.DPS.ToString("0"), shown[0].mainValue.text);
             Assert.True(shown[1].equippedMark.activeSelf);
             Assert.True(shown[1].selectionImage.activeSelf);
-            shown[0].GetComponent<Button>().onClick.Invoke();
+            shown[0].GetComponent<Button>().Press();
             Assert.Same(strongRifle, main.Data.Get("current_selected_item"));
-            shown[1].GetComponent<Button>().onClick.Invoke();
+            shown[1].GetComponent<Button>().Press();
             Assert.Same(rifle, main.Data.Get("current_selected_item"));
             Assert.False(slots.Single(s => s.Key == ArmorSlotEnum.Legs).Toggle.interactable);
             Assert.True(mechs.Single(m => m.Key == DamageTypeEnum.Sniper).GlowImage.activeSelf);
