@@ -49,7 +49,8 @@ namespace DalriVex.FlatArmy
         /// EloFactor * (result - expected), the result running from 1 for first to 0 for last and
         /// the expected result 1 / (1 + 10^((roomElo - Elo) / 400)), the new Elo kept within 0 and
         /// Constants.maxElo; the experience is 25 per player not placed above, and a level takes
-        /// 100 * level experience, LevelProgress holding the share of the current level gained.
+        /// 100 * level experience, LevelProgress holding the share of the current level gained, up
+        /// to the balance's last level, where LevelProgress stops at 1.
         /// </summary>
         public void ApplyCombatStats(EndGameStat stat)
         {
@@ -67,12 +68,13 @@ namespace DalriVex.FlatArmy
 
             stat.expChange = 25 * (count - local.place + 1);
             float experience = LevelProgress * 100 * Level + stat.expChange;
-            while (experience >= 100 * Level)
+            int lastLevel = StuffManager.Instance.BalanceList.Last().Level;
+            while (Level < lastLevel && experience >= 100 * Level)
             {
                 experience -= 100 * Level;
                 Level++;
             }
-            LevelProgress = experience / (100 * Level);
+            LevelProgress = UnityEngine.Mathf.Min(experience / (100 * Level), 1f);
             stat.newLevel = Level;
         }
 

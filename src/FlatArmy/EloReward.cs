@@ -339,6 +339,7 @@ namespace DalriVex.FlatArmy
             currentRewardObj.GetComponent<RewardCard>().Set(chest.transform, icon, rarity, amount, !(reward is CurrencyItem));
 
 			CharacterData.Instance.AddRewardItem(reward);
+			CharacterData.Manager.NeedSave(false);
 
 			yield return new WaitForSeconds(0.6f);
             // Closing is allowed only after the card has been shown for a further 0.6 seconds.

@@ -33,6 +33,8 @@ namespace DalriVex.FlatArmy
 		protected int level;
 		[SaveValue]
 		protected int upgrade;
+		[SaveValue]
+		protected float rateOfFireModifier;
 		
 		[NonSerialized]
 		private StuffWeapon stuff;
@@ -74,7 +76,7 @@ namespace DalriVex.FlatArmy
 		}
 		
 		public float AccuracyModifierTotal { get; protected set; }
-		public float RateOfFireModifier { get; protected set; }
+		public float RateOfFireModifier { get { return rateOfFireModifier; } protected set { rateOfFireModifier = value; } }
 		public float DpsModifierTotal { get; protected set; }
 		public float DamageModifierTotal { get; protected set; }
 		public float RateOfFire { get; private set; }

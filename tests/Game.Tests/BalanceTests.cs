@@ -97,6 +97,16 @@ namespace Game.Tests
             EndGameStat top = Match(1, Constants.maxElo);
             character.ApplyCombatStats(top);
             Assert.Equal(Constants.maxElo, top.newElo);
+
+            int lastLevel = StuffManager.Instance.BalanceList.Last().Level;
+            Assert.Equal(lastLevel, (int)StuffManager.Instance.Armors.Max(a => Mathf.Max(a.LevelInterval.Min, a.LevelInterval.Max)));
+            character.Level = lastLevel;
+            character.LevelProgress = 0.99f;
+            character.ApplyCombatStats(Match(1, 1000));
+            Assert.Equal((lastLevel, 1f), (character.Level, character.LevelProgress));
+            Assert.True(WeaponItem.Create(Rarity.Common).DPS > 0);
+            Assert.True(ArmorItem.Create(Rarity.Common, ArmorSlotEnum.Body).Armor > 0);
+            Assert.NotNull(Balance.GetChestItem(true));
         }
 
         [Fact]

@@ -22,7 +22,7 @@ namespace Game.Tests
             Assert.DoesNotContain(stuff.Weapons, w => w.Key == "rifle_disabled");
             Assert.DoesNotContain(stuff.Armors, a => a.Key == "head_disabled");
             Assert.Equal(new[] { 1, 2, 3 }, stuff.Perks.Select(p => p.Id));
-            Assert.Equal(Enumerable.Range(1, 30), stuff.BalanceList.Select(b => b.Level));
+            Assert.Equal(Enumerable.Range(1, 40), stuff.BalanceList.Select(b => b.Level));
             BalanceRecord record = stuff.GetBalanceInfo(2);
             Assert.Equal(new[] { 90, 180, 270 }, record.RarityData[Rarity.Rare].UpgradePrices);
             Assert.Equal(60, record.RarityData[Rarity.Uncommon].CraftPrice);

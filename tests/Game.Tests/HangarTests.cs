@@ -10,21 +10,21 @@ namespace Game.Tests
 {
     public class HangarTests
     {
-        private static T Ui<T>(string name, Transform parent = null) where T : Component
+        internal static T Ui<T>(string name, Transform parent = null) where T : Component
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent);
             return go.AddComponent<T>();
         }
 
-        private static GameObject Card()
+        internal static GameObject Card()
         {
             RewardCard card = Host.Make<RewardCard>(("icon", Ui<Image>("icon")), ("background", Ui<Image>("bg")), ("amount", Ui<Text>("amount")));
             card.gameObject.SetActive(false);
             return card.gameObject;
         }
 
-        private static int Wealth(CharacterData c)
+        internal static int Wealth(CharacterData c)
         {
             return c.GetCurrency(CurrencyEnum.Tags) + c.GetCurrency(CurrencyEnum.Gold) + c.InventoryItems.Sum(i => i.Amount);
         }

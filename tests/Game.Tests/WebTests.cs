@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.Xml;
 using DalriVex.FlatArmy;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -135,16 +136,30 @@ namespace Game.Tests
             first.ChangeCurrency(CurrencyEnum.Tags, 250);
             first.AddRewardItem(new InventoryItem(Rarity.Rare, InventoryItem.InventoryItemTypeEnum.WeaponPart, 2) { Amount = 4 });
             first.ArmoryInfo.EquipWeapon(first.ArmoryInfo.Weapons[0]);
-            CharacterData.Manager.NeedSave(false);
-            Host.RunUntil(() => Host.Server.Players.Single().Data.Contains("2026-01-02"));
+            var shotgun = new WeaponItem(StuffManager.Instance.Weapons.First(w => w.Key == "shotgun1").StuffId, 1, 0.5f, 0.7f, 0.5f, 0);
+            first.AddRewardItem(shotgun);
+            HangarTests.Ui<Camera>("camera");
+            Button chest = HangarTests.Ui<Button>("chest");
+            chest.gameObject.AddComponent<Animator>();
+            Host.Make<FreeChestControl>(("chest", chest), ("itemCardPrefab", HangarTests.Card()), ("currencyCardPrefab", HangarTests.Card()), ("particles", new GameObject("particles")));
+            Button open = Host.Button("free_chest_button");
+            Engine.Frame(0.02f);
+            int wealth = HangarTests.Wealth(first);
+            open.Press();
+            chest.Press();
+            Engine.Run(0.5f);
+            Assert.True(HangarTests.Wealth(first) > wealth);
+            Assert.True(Host.RunUntil(() => Host.Server.Players.Single().Data == CharacterDataManager.Serialize(first)));
 
             Host.Restart();
             CharacterData second = CharacterData.Instance;
             Assert.NotSame(first, second);
             Assert.Equal(first.Nickname, second.Nickname);
             Assert.Equal(first.WheelLastDate, second.WheelLastDate);
-            Assert.Equal(250, second.GetCurrency(CurrencyEnum.Tags));
-            Assert.Equal(4, second.GetInventoryItemsAmount(new InventoryItem(Rarity.Rare, InventoryItem.InventoryItemTypeEnum.WeaponPart, 2)));
+            Assert.Equal(Helper.GetEnumValues<CurrencyEnum>().Select(first.GetCurrency), Helper.GetEnumValues<CurrencyEnum>().Select(second.GetCurrency));
+            Assert.Equal(first.InventoryItems.Select(i => (i.Rarity, i.ItemType, i.ItemSubtype, i.Amount)), second.InventoryItems.Select(i => (i.Rarity, i.ItemType, i.ItemSubtype, i.Amount)));
+            WeaponItem back = second.ArmoryInfo.Weapons[first.ArmoryInfo.Weapons.IndexOf(shotgun)];
+            Assert.Equal((shotgun.RateOfFire, shotgun.Damage), (back.RateOfFire, back.Damage));
             Assert.Equal(first.ArmoryInfo.Weapons.Select(w => w.UniqueId), second.ArmoryInfo.Weapons.Select(w => w.UniqueId));
             Assert.Equal(first.ArmoryInfo.GetEquipedWeaponsIndexes(), second.ArmoryInfo.GetEquipedWeaponsIndexes());
             Assert.Single(Host.Server.Players);
