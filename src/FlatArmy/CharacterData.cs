@@ -50,7 +50,8 @@ namespace DalriVex.FlatArmy
         /// the expected result 1 / (1 + 10^((roomElo - Elo) / 400)), the new Elo kept within 0 and
         /// Constants.maxElo; the experience is 25 per player not placed above, and a level takes
         /// 100 * level experience, LevelProgress holding the share of the current level gained, up
-        /// to the balance's last level, where LevelProgress stops at 1.
+        /// to the balance's last level, where LevelProgress stops at 1. An Elo that reaches a higher
+        /// ladder score earns that score's rewards, shown by the rank reward popup.
         /// </summary>
         public void ApplyCombatStats(EndGameStat stat)
         {
@@ -63,8 +64,16 @@ namespace DalriVex.FlatArmy
             float expected = 1f / (1f + UnityEngine.Mathf.Pow(10f, (stat.roomElo - Rating.Elo) / 400f));
             float newElo = UnityEngine.Mathf.Clamp(Rating.Elo + EloFactor * (result - expected), 0, Constants.maxElo);
             local.eloChange = newElo - Rating.Elo;
+            LadderScore score = Rating.Ladder;
             Rating.Elo = newElo;
             stat.newElo = newElo;
+            if (score != null && Rating.Ladder.Index > score.Index)
+            {
+                score = Rating.Ladder;
+                ChangeCurrency(CurrencyEnum.Tags, score.SoftReward);
+                ChangeCurrency(CurrencyEnum.Gold, score.HardReward);
+                Main.Instance.Data.Set(EloRewardWindow.Fields.EloRewardWindowData, new EloRewardContent(score));
+            }
 
             stat.expChange = 25 * (count - local.place + 1);
             float experience = LevelProgress * 100 * Level + stat.expChange;

@@ -5,7 +5,8 @@ namespace DalriVex.FlatArmy
 {
     /// <summary>
     /// The program's start: holds the model, the events and the state machine, and boots the
-    /// game: server settings, locales, the stuff config and the character, then the hangar.
+    /// game: server settings, locales, the stuff config and the character (its push id sent on),
+    /// then the hangar with the chat, the online client and the ladder.
     /// </summary>
     public class Main : MonoBehaviour
     {
@@ -130,8 +131,10 @@ namespace DalriVex.FlatArmy
         {
             Debug.Log("[Main] Character " + CharacterData.Instance.Nickname + " loaded");
             Chat.Connect();
+            Center.SGNotification.IdsAvailable(WebClient.AttachPushId);
             StateMachine.SetState(HangarState.StateName);
             Online.ReInitClient();
+            WebClient.RequestLadder();
         }
 
         private void Update()

@@ -60,7 +60,7 @@ namespace Game.Tests
             Assert.Equal(games, Host.Get<int>(tool, "games"));
         }
 
-        private static EndGameStat Match(int place, float roomElo)
+        internal static EndGameStat Match(int place, float roomElo)
         {
             var stat = new EndGameStat { roomElo = roomElo, localPlayer = new EndGamePlayerStat() };
             for (int i = 1; i <= 4; i++)

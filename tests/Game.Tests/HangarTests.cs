@@ -101,13 +101,21 @@ namespace Game.Tests
             HangarWindowManager.Instance.Register(next);
             Engine.Frame(0.02f);
 
-            main.Data.Set(EloRewardWindow.Fields.EloRewardWindowData, new EloRewardContent(250, 0, null, "Silver 2"));
+            CharacterData character = CharacterData.Instance;
+            character.Rating.Elo = 970;
+            character.ApplyCombatStats(BalanceTests.Match(1, 970));
+            Engine.Frame(0.02f);
+            Assert.False(main.Data.GetBool(EloRewardWindow.Fields.EloRewardWindowState));
+            Assert.Equal((0, 0), (character.GetCurrency(CurrencyEnum.Tags), character.GetCurrency(CurrencyEnum.Gold)));
+
+            character.ApplyCombatStats(BalanceTests.Match(1, 970));
+            LadderScore score = StuffManager.Instance.LadderScores[1];
             next.ready = true;
             Engine.Frame(0.02f);
             Assert.True(main.Data.GetBool(EloRewardWindow.Fields.EloRewardWindowState));
-            Assert.True(info.TagsBlock.activeSelf);
-            Assert.False(info.GoldBlock.activeSelf);
-            Assert.Equal(("250", "Silver 2"), (info.Tags.text, info.RatingText.text));
+            Assert.True(info.TagsBlock.activeSelf && info.GoldBlock.activeSelf);
+            Assert.Equal((score.SoftReward.ToString(), score.HardReward.ToString(), score.RankName), (info.Tags.text, info.Gold.text, info.RatingText.text));
+            Assert.Equal((score.SoftReward, score.HardReward), (character.GetCurrency(CurrencyEnum.Tags), character.GetCurrency(CurrencyEnum.Gold)));
             Engine.Frame(0.02f);
             Assert.Equal(0, next.opened);
 

@@ -191,25 +191,30 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LadderOrdersByEloAndAddsTheLocalPlayerOnce()
+        public void BootBringsTheLadderWithTheLocalPlayerOnceAndSendsThePushId()
         {
             Host.UseServer(new GameServer.Server());
-            Host.StartMain();
-            CharacterData.Instance.Rating.Elo = 1500;
-            Host.Server.Players.Add(new GameServer.Player { Uid = "1", Pwd = "pw", Nickname = CharacterData.Instance.Nickname, Elo = 1500 });
-            Options.Credentials = new CredentialsInfo { Uid = "1", Pwd = "pw" };
+            var me = new CharacterData { Nickname = "me" };
+            me.Rating.Elo = 1500;
+            var registered = new GameServer.Player { Uid = "1", Pwd = "pw", Nickname = "me", Elo = 1500, Data = CharacterDataManager.Serialize(me) };
+            Host.Server.Players.Add(registered);
             Host.Server.Players.Add(new GameServer.Player { Uid = "2", Nickname = "ann", Elo = 1200 });
             Host.Server.Players.Add(new GameServer.Player { Uid = "3", Nickname = "bob", Elo = 1800 });
             Host.Server.Players.Add(new GameServer.Player { Uid = "4", Nickname = "cid", Elo = 5000 });
+            PlayerPrefs.DeleteAll();
+            PlayerPrefs.SetString("uid", "1");
+            PlayerPrefs.SetString("pwd", "pw");
 
-            WebClient.RequestLadder();
-            Host.RunUntil(() => Main.Instance.Data.Get("top_players_league") != null);
+            Host.Restart();
+            Assert.True(Host.RunUntil(() => Main.Instance.Data.Get("top_players_league") != null && registered.PushToken != null));
+            Assert.Equal(OneSignal.PushToken, registered.PushToken);
 
             var league = Main.Instance.Data.Get<List<AccountInfo>>("top_players_league");
-            Assert.Equal(new[] { "bob", CharacterData.Instance.Nickname, "ann" }, league.Select(p => p.Nickname));
+            Assert.Equal(new[] { "bob", "me", "ann" }, league.Select(p => p.Nickname));
             Assert.Equal(new[] { 1, 2, 3 }, league.Select(p => p.Place));
             var top = Main.Instance.Data.Get<List<AccountInfo>>("top_players_global");
             Assert.Equal("cid", top[0].Nickname);
+            PlayerPrefs.DeleteAll();
             Options.Credentials = new CredentialsInfo { Uid = string.Empty, Pwd = string.Empty };
         }
 
