@@ -114,6 +114,7 @@ namespace DalriVex.FlatArmy
                 effectInstancesList[id].Add(freeInstance);
             }
 
+            freeInstance.time = Time.time;
             freeInstance.instance.SetActive(true);
 
             // Lifetime is 3 s unless child ProjectorBehaviours exist; then the longest of theirs

@@ -20,12 +20,13 @@ namespace DalriVex.FlatArmy
     }
 
     /// <summary>
-    /// A renderer and the material it had, so either can be swapped and restored.
+    /// A RendererInfo filled in after it is made.
     /// </summary>
-    public class RendererSettings
+    public class RendererSettings : RendererInfo
     {
-        public Renderer Renderer { get; set; }
-        public Material Material { get; set; }
+        public RendererSettings() : base(null, null)
+        {
+        }
     }
 
     /// <summary>
@@ -36,7 +37,8 @@ namespace DalriVex.FlatArmy
     }
 
     /// <summary>
-    /// A pooled projectile, shown while it flies.
+    /// A pooled projectile, shown while it flies; an ended one is hidden, so the pool hands it
+    /// out again.
     /// </summary>
     public class Charge : MonoBehaviour
     {
@@ -63,11 +65,41 @@ namespace DalriVex.FlatArmy
         }
     }
 
+    /// <summary>
+    /// Lit when it shows; it ends when the fuse runs out.
+    /// </summary>
     public class GrenadeCharge : Charge
     {
+        public float fuse = 3f;
+
+        private float lit;
+
+        void OnEnable()
+        {
+            lit = Time.time;
+        }
+
+        void Update()
+        {
+            if (Time.time - lit >= fuse)
+            {
+                Visible = false;
+            }
+        }
     }
 
+    /// <summary>
+    /// Ends when it touches anything but its shooter's body.
+    /// </summary>
     public class Rocket : Charge
     {
+        void OnTriggerEnter(Collider other)
+        {
+            var body = other.GetComponent<DamageBody>();
+            if (body == null || body.Player != Shooter)
+            {
+                Visible = false;
+            }
+        }
     }
 }

@@ -132,12 +132,12 @@ namespace Game.Tests
             Assert.True((bool)craft.Invoke(tool, new object[] { Rarity.Uncommon, true }));
             Assert.Equal(5, character.GetCurrency(CurrencyEnum.Tags));
             Assert.All(InventoryItem.CraftParts(Rarity.Uncommon, true), p => Assert.Equal(0, character.GetInventoryItemsAmount(p)));
-            Assert.Equal(Rarity.Uncommon, character.ArmoryInfo.Weapons.Single().Rarity);
+            WeaponItem crafted = character.ArmoryInfo.Weapons.Single();
+            Assert.Equal((Rarity.Uncommon, 5), (crafted.Rarity, crafted.Level));
 
-            var rifles = new[] { 3, 7, 5 }.Select(level => new WeaponItem(StuffManager.Instance.Weapons.First(w => w.Key == "rifle1").StuffId, level, 0, 0, 0.5f, 0)).ToList();
-            rifles.ForEach(character.AddRewardItem);
+            new[] { 3, 7 }.Select(level => new WeaponItem(crafted.StuffId, level, 0, 0, 0.5f, 0)).ToList().ForEach(character.AddRewardItem);
             typeof(TestingBalance).GetMethod("SalvageItems", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tool, null);
-            Assert.Equal(new[] { 7 }, character.ArmoryInfo.Weapons.Where(w => w.StuffWeapon.DamageType == DamageTypeEnum.Rifle).Select(w => w.Level));
+            Assert.Equal(new[] { 7 }, character.ArmoryInfo.Weapons.Select(w => w.Level));
             Assert.Equal(2, character.InventoryItems.Sum(i => i.Amount));
         }
     }

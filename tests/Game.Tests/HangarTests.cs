@@ -103,10 +103,11 @@ namespace Game.Tests
 
             CharacterData character = CharacterData.Instance;
             character.Rating.Elo = 970;
+            (int tags, int gold) = (character.GetCurrency(CurrencyEnum.Tags), character.GetCurrency(CurrencyEnum.Gold));
             character.ApplyCombatStats(BalanceTests.Match(1, 970));
             Engine.Frame(0.02f);
             Assert.False(main.Data.GetBool(EloRewardWindow.Fields.EloRewardWindowState));
-            Assert.Equal((0, 0), (character.GetCurrency(CurrencyEnum.Tags), character.GetCurrency(CurrencyEnum.Gold)));
+            Assert.Equal((tags, gold), (character.GetCurrency(CurrencyEnum.Tags), character.GetCurrency(CurrencyEnum.Gold)));
 
             character.ApplyCombatStats(BalanceTests.Match(1, 970));
             LadderScore score = StuffManager.Instance.LadderScores[1];
@@ -115,7 +116,7 @@ namespace Game.Tests
             Assert.True(main.Data.GetBool(EloRewardWindow.Fields.EloRewardWindowState));
             Assert.True(info.TagsBlock.activeSelf && info.GoldBlock.activeSelf);
             Assert.Equal((score.SoftReward.ToString(), score.HardReward.ToString(), score.RankName), (info.Tags.text, info.Gold.text, info.RatingText.text));
-            Assert.Equal((score.SoftReward, score.HardReward), (character.GetCurrency(CurrencyEnum.Tags), character.GetCurrency(CurrencyEnum.Gold)));
+            Assert.Equal((tags + score.SoftReward, gold + score.HardReward), (character.GetCurrency(CurrencyEnum.Tags), character.GetCurrency(CurrencyEnum.Gold)));
             Engine.Frame(0.02f);
             Assert.Equal(0, next.opened);
 

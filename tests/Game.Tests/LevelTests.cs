@@ -93,10 +93,22 @@ namespace Game.Tests
 
             Collider rock = Thing<Collider>("rock", Vector3.zero, LayerEnum.Interactive);
             rock.gameObject.AddComponent<BigStoneHit>();
-            var spark = new GameObject("spark");
-            spark.transform.SetParent(rock.transform);
+            var sparkObject = new GameObject("spark");
+            sparkObject.transform.SetParent(rock.transform);
+            Restarts spark = sparkObject.AddComponent<Restarts>();
             stone.gameObject.SendMessage("OnTriggerEnter", rock);
-            Assert.True(spark.activeSelf);
+            Assert.True(spark.gameObject.activeSelf);
+            Assert.Equal(2, spark.enables);
+        }
+
+        private class Restarts : MonoBehaviour
+        {
+            public int enables;
+
+            void OnEnable()
+            {
+                enables++;
+            }
         }
 
         private static TrainingDoll Doll()
@@ -175,7 +187,10 @@ namespace Game.Tests
             Assert.True(first.activeSelf);
             Engine.Run(0.4f);
             Assert.False(first.activeSelf);
-            Assert.Same(first, EffectPool.Instance.GetFreeInstance(decal));
+            EffectPool.Instance.SpawnProjectorNoSpam(decal, new Vector3(3, 3, 6));
+            EffectPool.Instance.SpawnProjectorNoSpam(decal, new Vector3(3, 3, 6));
+            Assert.True(first.activeSelf);
+            Assert.Equal(4, pool.childCount);
             int spawned = pool.childCount;
             EffectPool.Instance.SpawnBloodOnWall(new Vector2(5, 5));
             Assert.Equal(spawned + 1, pool.childCount);
@@ -209,12 +224,17 @@ namespace Game.Tests
 
             grenades.Shoot(Vector2.zero, Vector2.up, shooter, null, 1);
             Assert.Equal(2, BulletPool.Instance.GetComponentsInChildren<GrenadeCharge>().Length);
-            grenade.Visible = false;
-            rocket.Visible = false;
+            rocket.gameObject.SendMessage("OnTriggerEnter", Body<DamageBody>("body", shooter, Vector3.zero));
+            Assert.True(rocket.Visible);
+            rocket.gameObject.SendMessage("OnTriggerEnter", Thing<Collider>("wall", Vector3.zero));
+            Assert.False(rocket.Visible);
+            Engine.Run(grenade.fuse + 0.1f);
+            Assert.False(grenade.Visible);
             grenades.Shoot(Vector2.zero, Vector2.up, shooter, null, 1);
             Assert.True(grenade.Visible);
-            Assert.False(rocket.Visible);
             Assert.Equal(3, BulletPool.Instance.transform.childCount);
+            Engine.Run(grenade.fuse - 0.1f);
+            Assert.True(grenade.Visible);
 
             var go = new GameObject("gun");
             go.SetActive(false);

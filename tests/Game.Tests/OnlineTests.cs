@@ -39,7 +39,7 @@ namespace Game.Tests
         public void UnresolvedRegionFailsTheCycleAndTheClientIsRebuilt()
         {
             var regions = PhotonCloud.Regions;
-            PhotonCloud.Regions = new Dictionary<string, string>(regions) { { "nowhere", "no-such-host.invalid:5055" } };
+            PhotonCloud.Regions = new Dictionary<string, string> { { "gone", "127.0.0.1:5055" }, { "nowhere", "no-such-host.invalid:5055" } };
             try
             {
                 Main main = Host.StartMain();
@@ -48,6 +48,8 @@ namespace Game.Tests
                 Assert.True(Host.RunUntil(() => main.PhotonClient != first, 3f));
                 Assert.False(Ready(main));
                 PhotonCloud.Regions = regions;
+                Assert.True(Host.RunUntil(() => main.Data.Get("hangar_info") != null, 10f));
+                Assert.Contains((string)main.Data.Get("hangar_info"), regions.Keys);
                 Assert.True(Host.RunUntil(() => Ready(main), 10f));
             }
             finally

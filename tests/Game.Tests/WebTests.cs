@@ -147,6 +147,8 @@ namespace Game.Tests
             int wealth = HangarTests.Wealth(first);
             open.Press();
             chest.Press();
+            string atClick = CharacterDataManager.Serialize(first);
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => Host.Server.Players.Single().Data == atClick, 10000));
             Engine.Run(0.5f);
             Assert.True(HangarTests.Wealth(first) > wealth);
             Assert.True(Host.RunUntil(() => Host.Server.Players.Single().Data == CharacterDataManager.Serialize(first)));
