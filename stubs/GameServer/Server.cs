@@ -182,9 +182,9 @@ namespace GameServer
                     XElement report = XElement.Parse(body);
                     if (user != null)
                     {
-                        user.Reports.Add(report);
                         user.Elo = (int)float.Parse((string)report.Attribute("newElo"), CultureInfo.InvariantCulture);
                         user.Level = (int)report.Attribute("level");
+                        user.Reports.Add(report);
                     }
                     return Result(user == null ? NotFound : 0);
                 case "/api/abuse":

@@ -13,6 +13,7 @@ namespace UnityEngine
     {
         private static readonly HttpClient client = new HttpClient();
         private readonly Task<string> request;
+        private readonly int frame = Time.frameCount;
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -39,9 +40,13 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// As in the engine, a request is done at the earliest in the frame after the one it was
+        /// made in.
+        /// </summary>
         public bool isDone
         {
-            get { return request.IsCompleted; }
+            get { return request.IsCompleted && Time.frameCount > frame; }
         }
 
         public string text
