@@ -10,14 +10,26 @@ namespace Game.Tests
 {
     public class HangarTests
     {
-        internal static T Ui<T>(string name, Transform parent = null) where T : Component
+        private static T Ui<T>(string name, Transform parent = null) where T : Component
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent);
             return go.AddComponent<T>();
         }
 
-        internal static GameObject Card()
+        /// <summary>
+        /// The free chest screen as the scene holds it; its chest button.
+        /// </summary>
+        internal static Button FreeChestScreen()
+        {
+            Ui<Camera>("camera");
+            Button chest = Ui<Button>("chest");
+            chest.gameObject.AddComponent<Animator>();
+            Host.Make<FreeChestControl>(("chest", chest), ("itemCardPrefab", Card()), ("currencyCardPrefab", Card()), ("particles", new GameObject("particles")));
+            return chest;
+        }
+
+        private static GameObject Card()
         {
             RewardCard card = Host.Make<RewardCard>(("icon", Ui<Image>("icon")), ("background", Ui<Image>("bg")), ("amount", Ui<Text>("amount")));
             card.gameObject.SetActive(false);
@@ -33,12 +45,9 @@ namespace Game.Tests
         public void FreeChestCoolsDownOpensAndCloses()
         {
             Main main = Host.StartMain();
-            Ui<Camera>("camera");
             CharacterData character = CharacterData.Instance;
             character.WheelLastDate = DateTime.Now.AddMinutes(-1);
-            Button chest = Ui<Button>("chest");
-            chest.gameObject.AddComponent<Animator>();
-            var control = Host.Make<FreeChestControl>(("chest", chest), ("itemCardPrefab", Card()), ("currencyCardPrefab", Card()), ("particles", new GameObject("particles")));
+            Button chest = FreeChestScreen();
             var blink = new GameObject("blink");
             Button open = Host.Button("free_chest_button", blink);
             Button background = Host.Button("free_chest_bg_button");

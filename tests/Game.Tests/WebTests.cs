@@ -138,10 +138,7 @@ namespace Game.Tests
             first.ArmoryInfo.EquipWeapon(first.ArmoryInfo.Weapons[0]);
             var shotgun = new WeaponItem(StuffManager.Instance.Weapons.First(w => w.Key == "shotgun1").StuffId, 1, 0.5f, 0.7f, 0.5f, 0);
             first.AddRewardItem(shotgun);
-            HangarTests.Ui<Camera>("camera");
-            Button chest = HangarTests.Ui<Button>("chest");
-            chest.gameObject.AddComponent<Animator>();
-            Host.Make<FreeChestControl>(("chest", chest), ("itemCardPrefab", HangarTests.Card()), ("currencyCardPrefab", HangarTests.Card()), ("particles", new GameObject("particles")));
+            Button chest = HangarTests.FreeChestScreen();
             Button open = Host.Button("free_chest_button");
             Engine.Frame(0.02f);
             int wealth = HangarTests.Wealth(first);
