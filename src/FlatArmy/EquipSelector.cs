@@ -76,16 +76,21 @@ namespace DalriVex.FlatArmy
 		}
 
         /// <summary>
-        /// Switches the filter to the type of the newly selected item and clears that type's glow,
-        /// so the selected item's button is visible.
+        /// Equips the newly selected item, saving the character when the equipment changed,
+        /// switches the filter to its type and clears that type's glow, so the selected item's
+        /// button is visible, then refreshes the marks and the character model.
         /// </summary>
         private void OnNewItemEquip()
         {
             var item = Main.Instance.Data.Get("current_selected_item") as IArmoryItem;
+            var armory = CharacterData.Instance.ArmoryInfo;
+            var changed = false;
 
             if (item is WeaponItem)
             {
                 var weapon = item as WeaponItem;
+                changed = !armory.IsEquipedItem(weapon);
+                armory.EquipWeapon(weapon);
 
                 RemoveGlow(weapon.StuffWeapon.DamageType);
 
@@ -97,6 +102,8 @@ namespace DalriVex.FlatArmy
             if (item is ArmorItem)
             {
                 var armor = item as ArmorItem;
+                changed = !armory.IsEquipedItem(armor);
+                armory.EquipArmor(armor);
 
                 RemoveGlow(armor.StuffArmor.Slot);
 
@@ -104,6 +111,10 @@ namespace DalriVex.FlatArmy
                 if (toggle != null)
                     toggle.Toggle.isOn = true;
             }
+
+            Main.Send("update_character_model", this);
+            if (changed)
+                CharacterData.Manager.NeedSave(false);
         }
 
 		private void OnChangeInfoState()

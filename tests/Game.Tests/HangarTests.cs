@@ -176,6 +176,9 @@ namespace Game.Tests
             WeaponItem rifle = armory.GetEquippedWeapon(WeaponSlotEnum.Primary);
             var strongRifle = new WeaponItem(rifle.StuffId, rifle.Level, 0, 0, 1f, 0);
             armory.Weapons.Add(strongRifle);
+            ArmorItem body = armory.GetEquippedArmor(ArmorSlotEnum.Body);
+            armory.Armors.Add(new ArmorItem(body.StuffId, body.Level, 0f, 0));
+            Func<bool> saved = () => Host.Server.Players.Any(p => p.Data == CharacterDataManager.Serialize(CharacterData.Instance));
             armory.Armors.RemoveAll(a => a.StuffArmor.Slot == ArmorSlotEnum.Legs);
 
             var list = new GameObject("list");
@@ -204,16 +207,26 @@ namespace Game.Tests
             Assert.Equal(strongRifle.DPS.ToString("0"), shown[0].mainValue.text);
             Assert.True(shown[1].equippedMark.activeSelf);
             Assert.True(shown[1].selectionImage.activeSelf);
-            shown[0].GetComponent<Button>().Press();
-            Assert.Same(strongRifle, main.Data.Get("current_selected_item"));
             shown[1].GetComponent<Button>().Press();
             Assert.Same(rifle, main.Data.Get("current_selected_item"));
+            shown[0].GetComponent<Button>().Press();
+            Assert.Same(strongRifle, armory.GetEquippedWeapon(WeaponSlotEnum.Primary));
+            Assert.True(shown[0].equippedMark.activeSelf && shown[0].selectionImage.activeSelf);
+            Assert.False(shown[1].equippedMark.activeSelf || shown[1].selectionImage.activeSelf);
+            Assert.True(Host.RunUntil(saved));
             Assert.False(slots.Single(s => s.Key == ArmorSlotEnum.Legs).Toggle.interactable);
             Assert.True(mechs.Single(m => m.Key == DamageTypeEnum.Sniper).GlowImage.activeSelf);
             Assert.True(main.Data.GetBool(ButtonControl.GetBlinkKey("armory")));
 
             slots.Single(s => s.Key == ArmorSlotEnum.Body).Toggle.isOn = true;
-            Assert.Equal(new[] { ArmorSlotEnum.Body }, buttons.Where(b => b.gameObject.activeSelf).Select(b => armory.Armors.First(a => a.StuffArmor.Key == b.name).StuffArmor.Slot));
+            Assert.Equal(new[] { ArmorSlotEnum.Body, ArmorSlotEnum.Body }, buttons.Where(b => b.gameObject.activeSelf).Select(b => armory.Armors.First(a => a.StuffArmor.Key == b.name).StuffArmor.Slot));
+            EquipListButton worn = buttons.Single(b => b.gameObject.activeSelf && b.equippedMark.activeSelf);
+            EquipListButton other = buttons.First(b => b.gameObject.activeSelf && !b.equippedMark.activeSelf);
+            other.GetComponent<Button>().Press();
+            Assert.NotSame(body, armory.GetEquippedArmor(ArmorSlotEnum.Body));
+            Assert.True(other.equippedMark.activeSelf && other.selectionImage.activeSelf);
+            Assert.False(worn.equippedMark.activeSelf || worn.selectionImage.activeSelf);
+            Assert.True(Host.RunUntil(saved));
 
             main.Data.Set(EquipSelector.Fields.NewWeaponsList, new List<DamageTypeEnum>());
             Assert.False(mechs.Single(m => m.Key == DamageTypeEnum.Sniper).GlowImage.activeSelf);
@@ -226,11 +239,17 @@ namespace Game.Tests
             WeaponItem sniper = WeaponItem.Create(Rarity.Common, DamageTypeEnum.Sniper);
             CharacterData.Instance.AddRewardItem(sniper);
             armory.RemoveItem(strongRifle);
+            Assert.Same(rifle, armory.GetEquippedWeapon(WeaponSlotEnum.Primary));
             Main.Send("rebuild_armory", null);
             buttons = list.GetComponentsInChildren<EquipListButton>(true).Where(b => b != prefab).ToList();
             Assert.Contains(buttons, b => b.name == sniper.StuffWeapon.Key);
             Assert.Equal(1, buttons.Count(b => b.name == rifle.StuffWeapon.Key));
             Assert.True(mechs.Single(m => m.Key == DamageTypeEnum.Sniper).GlowImage.activeSelf);
+
+            Assert.True(Host.RunUntil(saved));
+            Host.Restart();
+            Assert.Equal(armory.GetEquipedWeaponsIndexes(), CharacterData.Instance.ArmoryInfo.GetEquipedWeaponsIndexes());
+            Assert.Equal(armory.GetEquipedArmorIndexes(), CharacterData.Instance.ArmoryInfo.GetEquipedArmorIndexes());
         }
 
         private static List<EquipSelector.ToggleMech> ToggleMech(List<EquipSelector.ToggleMech> mechs, DamageTypeEnum type)
