@@ -22,6 +22,7 @@ public class SelectedColorPostEffect : MonoBehaviour {
         if (!shader || !shader.isSupported) {
             enabled = false;
             Disabled = true;
+            return;
         }
 
         if (material == null) {

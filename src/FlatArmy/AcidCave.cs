@@ -207,11 +207,12 @@ namespace DalriVex.FlatArmy
         }
 
         /// <summary>
-        /// Axis-aligned check on x and y only; z is ignored and edges count as inside.
+        /// Axis-aligned check on x and y only, around the zone's center placed from the level's
+        /// position as the gizmo draws it; z is ignored and edges count as inside.
         /// </summary>
         public bool IsInVoidzone(Vector3 position)
         {
-            var diff = position - damageZone.center;
+            var diff = position - (transform.position + damageZone.center);
             return Mathf.Abs(diff.x) <= damageZone.size.x * 0.5f && Mathf.Abs(diff.y) <= damageZone.size.y * 0.5f;
         }
 

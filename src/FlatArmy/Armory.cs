@@ -68,11 +68,10 @@ namespace DalriVex.FlatArmy
 				armors.Remove(armor);
 				if (IsEquipedItem(armor))
 				{
-					// First throws if no armour of that slot remains after removal.
-					var newEquip = armors.First(o => o.StuffArmor.Slot == armor.StuffArmor.Slot);
-					// The equipped slot still references the removed item; only the selected item
-					// is changed here.
+					// The slot takes another armour of that slot, or null when none remains.
+					var newEquip = armors.FirstOrDefault(o => o.StuffArmor.Slot == armor.StuffArmor.Slot);
 					Main.Instance.Data.Set("current_selected_item", newEquip);
+					equippedArmors[armor.StuffArmor.Slot] = newEquip;
 				}
 			}
 			
@@ -83,13 +82,14 @@ namespace DalriVex.FlatArmy
 				if (IsEquipedItem(weapon))
 				{		
 					// Prefers a weapon of the same damage type, then falls back to any weapon of
-					// the same slot; First throws if neither exists.
+					// the same slot; the slot is left null if neither exists.
 					var newEquip = guns.FirstOrDefault(o => o.StuffWeapon.DamageType == weapon.StuffWeapon.DamageType);
 					if (newEquip == null)
 					{
-						newEquip = guns.First(o => o.StuffWeapon.Slot == weapon.StuffWeapon.Slot);
+						newEquip = guns.FirstOrDefault(o => o.StuffWeapon.Slot == weapon.StuffWeapon.Slot);
 					}
 					Main.Instance.Data.Set("current_selected_item", newEquip);
+					equippedWeapons[weapon.StuffWeapon.Slot] = newEquip;
 				}
 			}
 		}
@@ -177,9 +177,8 @@ namespace DalriVex.FlatArmy
 		
 		public float GetTotalDurability()
 		{
-			// An empty slot holds null here, so Value.Armor would throw unless every slot is
-			// filled.
-			return equippedArmors.Sum(o => o.Value.Armor);
+			// An empty slot holds null here and adds nothing.
+			return equippedArmors.Values.Where(o => o != null).Sum(o => o.Armor);
 		}
 		
 		public bool IsEquipedItem(WeaponItem item)

@@ -131,9 +131,11 @@ namespace DalriVex.FlatArmy
                 {
                     Connect();
                 }
-                // Incoming entries replace stored ones but keep the known status; the dictionary
-                // is updated after AddFriends, so array2 sees only names that were missing before
-                // this call.
+                // Names no longer listed are dropped, and incoming entries replace stored ones but
+                // keep the known status; the dictionary is updated after AddFriends, so array2
+                // sees only names that were missing before this call.
+                foreach (string name in currentFriends.Keys.Except(list.Select(f => f.Nickname)).ToArray())
+                    currentFriends.Remove(name);
                 foreach (PhotonAccountInfo item in list)
                 {
                     if (currentFriends.ContainsKey(item.Nickname))
@@ -168,6 +170,7 @@ namespace DalriVex.FlatArmy
 
         private void OnEnable()
         {
+            this.timer = new TimersManager(this);
         }
 
         private void OnApplicationQuit()
@@ -186,7 +189,7 @@ namespace DalriVex.FlatArmy
                 this.chatClient = null;
             }
             // Dropping the timer also stops the periodic reconnect check until the component is
-            // set up again.
+            // enabled again.
             this.timer = null;
             this.IsConnected = false;
         }

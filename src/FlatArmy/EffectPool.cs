@@ -47,6 +47,8 @@ namespace DalriVex.FlatArmy
 
         public void DisableAll()
         {
+            // Pending auto-disables are dropped, so they cannot hide an instance reused later.
+            StopAllCoroutines();
             foreach (var list in effectInstancesList)
             {
                 foreach (var effect in list.Value)

@@ -91,6 +91,7 @@ namespace DalriVex.FlatArmy
 
         private void Start()
         {
+            instance = this;
             HangarWindowManager.Instance.Register(this);
 
             BindEvent(Events.CloseEloRewardWindow, OnClose);

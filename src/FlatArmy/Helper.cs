@@ -16,7 +16,7 @@ namespace DalriVex.FlatArmy
 
         public static bool IsExplosiveDamageType(DamageTypeEnum type)
         {
-            return type == DamageTypeEnum.HandGrenade || type == DamageTypeEnum.Launcher || type == DamageTypeEnum.Melee;
+            return type == DamageTypeEnum.HandGrenade || type == DamageTypeEnum.Launcher;
         }
 
         public static bool IsTeamGametype(GameRoom.GameTypeEnum type)

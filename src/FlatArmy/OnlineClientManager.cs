@@ -281,6 +281,7 @@ namespace DalriVex.FlatArmy
                     // One region that cannot be resolved fails the whole cycle.
                     Debug.LogWarning(string.Format("Exception while adding a region. {0}: {1}", PhotonClient.AvailableRegions[i], x.Message));
                     Fail(FailStatusEnum.PhotonPingFail);
+                    infos.ForEach(o => o.ping.DestroyPing());
                     infos.Clear();
 
                     return Statuses.Error;

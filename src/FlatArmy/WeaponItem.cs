@@ -66,10 +66,10 @@ namespace DalriVex.FlatArmy
 		{
 			get
 			{
-				// DPS scaled by 65535 fills the bits above the low 10, which hold StuffId, so ids
-				// sort by damage; e.g. DPS 2 and StuffId 7 gives (131070 << 10) | 7. A StuffId of
+				// DPS scaled by 1000 fills the bits above the low 10, which hold StuffId, so ids
+				// sort by damage; e.g. DPS 2 and StuffId 7 gives (2000 << 10) | 7. A StuffId of
 				// 1024 or more overlaps the DPS bits.
-				int resultId = ((int)(DPS * 65535f)) << 10;
+				int resultId = ((int)(DPS * 1000f)) << 10;
 				int itemId = StuffId;
 				return resultId | itemId; // + значение урона, первые 22 бита отведены под значение урона, с помощью которого можно сортировать
 			}
@@ -124,11 +124,7 @@ namespace DalriVex.FlatArmy
 			get { return L.@_("dps") + ": " + DPS.ToString("0"); }
 		}
 		
-		/// <summary>
-		/// Reads the field directly, so it is null until StuffWeapon or BalanceInfo has been
-		/// accessed.
-		/// </summary>
-		public Rarity Rarity { get { return stuff.Rarity; } }
+		public Rarity Rarity { get { return StuffWeapon.Rarity; } }
 		
 		public override void GetObjectData(SerializationInfo info, StreamingContext context)
 		{

@@ -84,7 +84,7 @@ namespace Game.Tests
             b.SetOnlineStatus(ChatUserStatusEnum.InSquad);
             Pump((a, ann), (b, bob));
             Assert.Empty(statuses);
-            Assert.Equal(new[] { "bob", "cid" }, a.Friends.Select(f => f.Nickname).OrderBy(n => n));
+            Assert.Equal(new[] { "cid" }, a.Friends.Select(f => f.Nickname));
 
             Object.Destroy(b.gameObject);
             Assert.False(b.IsConnected);

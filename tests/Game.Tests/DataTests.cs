@@ -125,6 +125,7 @@ namespace Game.Tests
             Assert.Same(betterHead, armory.GetEquippedArmor(ArmorSlotEnum.Headgear));
             Assert.Null(armory.GetEquippedArmor(ArmorSlotEnum.Body));
             Assert.Equal(new[] { 1, -1, -1 }, armory.GetEquipedArmorIndexes());
+            Assert.Equal(betterHead.Armor, armory.GetTotalDurability());
 
             armory.RestoreEquippedItems(new[] { 2, 17 }, new[] { 0, -1, 9 });
             Assert.Same(shotgun, armory.GetEquippedWeapon(WeaponSlotEnum.Primary));
@@ -134,7 +135,18 @@ namespace Game.Tests
             armory.EquipWeapon(weak);
             armory.RemoveItem(weak);
             Assert.Same(strong, Main.Instance.Data.Get("current_selected_item"));
+            Assert.Same(strong, armory.GetEquippedWeapon(WeaponSlotEnum.Primary));
             Assert.Equal(new[] { strong }, armory.TopWeapons().Where(w => w.StuffWeapon.DamageType == DamageTypeEnum.Rifle));
+
+            armory.RemoveItem(strong);
+            Assert.Same(shotgun, armory.GetEquippedWeapon(WeaponSlotEnum.Primary));
+            armory.RemoveItem(shotgun);
+            armory.RemoveItem(head);
+            Assert.Same(betterHead, armory.GetEquippedArmor(ArmorSlotEnum.Headgear));
+            armory.RemoveItem(betterHead);
+            Assert.Null(armory.GetEquippedWeapon(WeaponSlotEnum.Primary));
+            Assert.Null(armory.GetEquippedArmor(ArmorSlotEnum.Headgear));
+            Assert.Equal(0f, armory.GetTotalDurability());
         }
 
         [Fact]
@@ -262,6 +274,8 @@ namespace Game.Tests
             CharacterData.Instance.ArmoryInfo.SetItems(new List<WeaponItem> { two }, new List<ArmorItem>());
             Assert.Equal(new[] { two.UniqueId }, new PlayerWeaponPrefs().UsedWeaponIds);
             Assert.Equal(one.UniqueId + ";" + two.UniqueId, P31Prefs.getString("weapons_usage", ""));
+            var byLevel = new[] { 1, 10, 20, 30, 40 }.Select(level => new WeaponItem(1, level, 0, 0, 0.2f, 0)).ToList();
+            Assert.Equal(byLevel.OrderBy(w => w.DPS), byLevel.OrderBy(w => w.UniqueId));
         }
     }
 }

@@ -109,6 +109,7 @@ namespace Game.Tests
             var next = new QueuedWindow();
             HangarWindowManager.Instance.Register(next);
             Engine.Frame(0.02f);
+            Assert.Same(window, EloRewardWindow.Instance);
 
             CharacterData character = CharacterData.Instance;
             character.Rating.Elo = 970;

@@ -36,9 +36,9 @@ namespace Game.Tests
         {
             Main main = Host.StartMain();
             Client client = main.PhotonClient;
-            var local = new LocalPlayer { Position = new Vector3(0, 0, 5) };
-            var npc = new NpcPlayer { Position = new Vector3(4, 1.5f, 0) };
-            var far = new NpcPlayer { Position = new Vector3(6, 0, 0) };
+            var local = new LocalPlayer { Position = new Vector3(20, 0, 5) };
+            var npc = new NpcPlayer { Position = new Vector3(24, 1.5f, 0) };
+            var far = new NpcPlayer { Position = new Vector3(4, 0, 0) };
             client.LocalPlayer = local;
             client.Players.AddRange(new BasePlayer[] { local, npc, far });
             ButtonBehaviour button = Thing<ButtonBehaviour>("button", Vector3.zero);
@@ -48,6 +48,7 @@ namespace Game.Tests
             var buzzer = new AudioClip();
             var cave = Host.Make<AcidCave>(("button", button), ("alarms", new[] { alarm }), ("rain", new[] { rain }), ("buzzer", buzzer),
                 ("damageZone", new Voidzone { center = Vector3.zero, size = new Vector3(10, 4, 0) }), ("greenBG", Shaded("bg")), ("greenProgress", Shaded("progress")));
+            cave.transform.position = new Vector3(20, 0, 0);
             Assert.False(rain.emission.enabled);
             Collider ann = Body<AvatarBase>("ann", local, Vector3.zero);
 

@@ -103,6 +103,7 @@ namespace Game.Tests
             Assert.Equal(1f, Helper.Lerp(0.9f, 1, 0.3f));
             Assert.Equal(0.7f, Helper.Lerp(1, 0, 0.3f), 5);
             Assert.True(Helper.InRange(5, 10, 1));
+            Assert.False(Helper.IsExplosiveDamageType(DamageTypeEnum.Melee));
             Assert.False(Helper.InRange(11, 1, 10));
             Assert.Equal(string.Empty, Helper.CalcTimePressing(DateTime.UtcNow.AddSeconds(-1)));
             Assert.Equal(0.55f, Helper.GetStatBonus(Rarity.Uncommon, 3), 5);
