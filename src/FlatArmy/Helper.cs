@@ -55,8 +55,7 @@ namespace DalriVex.FlatArmy
 
         public static Color GetRarityColor(DalriVex.FlatArmy.Rarity rarity, float alpha = 1)
         {
-            DalriVex.FlatArmy.Rarity rarity2 = rarity;
-            switch (rarity2)
+            switch (rarity)
             {
                 case DalriVex.FlatArmy.Rarity.Common:
                     return new Color32(0xd6, 0xdd, 0xff, (byte) (alpha * 255f));
@@ -79,29 +78,29 @@ namespace DalriVex.FlatArmy
             System.Reflection.PropertyInfo[] properties = obj.GetType().GetProperties();
             System.Reflection.FieldInfo[] fields = obj.GetType().GetFields();
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            foreach (System.Reflection.PropertyInfo info in properties)
+            foreach (System.Reflection.PropertyInfo property in properties)
             {
-                object obj2 = info.GetValue(obj, null) ?? "(null)";
-                builder.AppendLine(info.Name + ": " + obj2.ToString());
+                object value = property.GetValue(obj, null) ?? "(null)";
+                builder.AppendLine(property.Name + ": " + value.ToString());
             }
-            foreach (System.Reflection.FieldInfo info2 in fields)
+            foreach (System.Reflection.FieldInfo field in fields)
             {
-                object obj3 = info2.GetValue(obj) ?? "(null)";
-                builder.AppendLine(info2.Name + ": " + obj3.ToString());
+                object value = field.GetValue(obj) ?? "(null)";
+                builder.AppendLine(field.Name + ": " + value.ToString());
             }
             return builder.ToString();
         }
 
         public static int GetLayerMask(params LayerEnum[] layers)
         {
-            int num = 0;
+            int mask = 0;
             foreach (LayerEnum layer in layers)
             {
                 // One bit per layer, so layer values must be Unity layer indices 0..31. Repeating
                 // a layer changes nothing, and no layers gives 0, which matches nothing.
-                num |= ((int)1) << ((int) layer);
+                mask |= 1 << (int) layer;
             }
-            return num;
+            return mask;
         }
 
         /// <summary>
@@ -153,8 +152,8 @@ namespace DalriVex.FlatArmy
             // Expects "x*y*z" as written by Vector3ToString. Both sides use the current culture,
             // so a string written under one decimal separator may not parse under another. Fewer
             // than three parts throws.
-            string[] strArray = text.Split(new string[] { "*" }, StringSplitOptions.RemoveEmptyEntries);
-            return new Vector3(float.Parse(strArray[0]), float.Parse(strArray[1]), float.Parse(strArray[2]));
+            string[] parts = text.Split(new string[] { "*" }, StringSplitOptions.RemoveEmptyEntries);
+            return new Vector3(float.Parse(parts[0]), float.Parse(parts[1]), float.Parse(parts[2]));
         }
 
         public static string Vector3ToString(Vector3 val)
@@ -190,23 +189,22 @@ namespace DalriVex.FlatArmy
             }
             // OrderBy is deferred, so each enumeration of the result reshuffles with fresh
             // Random.value keys.
-            return words.OrderBy<string, float>(o => UnityEngine.Random.value);
+            return words.OrderBy(o => UnityEngine.Random.value);
         }
 
         public static IEnumerable<T> GetEnumValues<T>()
         {
             List<T> list = new List<T>();
-            foreach (object obj2 in Enum.GetValues(typeof(T)))
+            foreach (object value in Enum.GetValues(typeof(T)))
             {
-                list.Add((T) obj2);
+                list.Add((T) value);
             }
             return list;
         }
 
         public static DamageTypeEnum[] GetWeaponTypes()
         {
-            DamageTypeEnum[] enumArray = new DamageTypeEnum[] { DamageTypeEnum.Melee, DamageTypeEnum.Launcher, DamageTypeEnum.Rifle, DamageTypeEnum.Shotgun, DamageTypeEnum.Sniper };
-            return enumArray;
+            return new DamageTypeEnum[] { DamageTypeEnum.Melee, DamageTypeEnum.Launcher, DamageTypeEnum.Rifle, DamageTypeEnum.Shotgun, DamageTypeEnum.Sniper };
         }
 
         public static WeaponSlotEnum[] GetActualWeaponSlots()
@@ -229,17 +227,17 @@ namespace DalriVex.FlatArmy
         public static string ToStringCustom<T>(this IEnumerable<T> items, string separator = ", ")
         {
             // Each item is wrapped in backticks: [1, 2] gives "`1`, `2`".
-            return string.Join(separator, items.Select<T, string>(o => "`" + o + "`").ToArray<string>());
+            return string.Join(separator, items.Select(o => "`" + o + "`").ToArray());
         }
 
         public static string ToStringCustom<T>(this IEnumerable<T> items, Func<T, string> selector, string separator = ", ")
         {
-            return string.Join(separator, items.Select<T, string>(o => "`" + selector(o) + "`").ToArray<string>());
+            return string.Join(separator, items.Select(o => "`" + selector(o) + "`").ToArray());
         }
 
         public static string ToStringCustomDict<k, v>(this IDictionary<k, v> items)
         {
-            return string.Join(", ", items.Select<KeyValuePair<k, v>, string>(o => o.Key.ToString() + ":" + o.Value.ToString()).ToArray<string>());
+            return string.Join(", ", items.Select(o => o.Key.ToString() + ":" + o.Value.ToString()).ToArray());
         }
 
         public static string ToStringCustom(this TimeSpan span)
@@ -247,20 +245,20 @@ namespace DalriVex.FlatArmy
             // Negative spans print as zero minutes and zero seconds instead of negative numbers.
             if (span.TotalSeconds < 0.0)
             {
-                return string.Format("{0:00}{1} {2:00}{3}", new object[] { 0, L._("minutes", new object[0]), 0, L._("seconds", new object[0]) });
+                return string.Format("{0:00}{1} {2:00}{3}", 0, L._("minutes"), 0, L._("seconds"));
             }
-            string str = string.Format("{0:00}{1} {2:00}{3}", new object[] { span.Minutes, L._("minutes", new object[0]), span.Seconds, L._("seconds", new object[0]) });
+            string text = string.Format("{0:00}{1} {2:00}{3}", span.Minutes, L._("minutes"), span.Seconds, L._("seconds"));
             // The comparisons are strict. Over a day, seconds are dropped. Exactly one hour falls
             // through to minutes and seconds, which are both 0 then.
             if (span.TotalDays > 1.0)
             {
-                str = string.Format("{0}{1} {2:00}{3} {4:00}{5}", new object[] { (int) span.TotalDays, L._("days", new object[0]), span.Hours, L._("hours", new object[0]), span.Minutes, L._("minutes", new object[0]) });
+                text = string.Format("{0}{1} {2:00}{3} {4:00}{5}", (int) span.TotalDays, L._("days"), span.Hours, L._("hours"), span.Minutes, L._("minutes"));
             }
             else if (span.TotalHours > 1.0)
             {
-                str = string.Format("{0:00}{1} {2}", span.Hours, L._("hours", new object[0]), str);
+                text = string.Format("{0:00}{1} {2}", span.Hours, L._("hours"), text);
             }
-            return str;
+            return text;
         }
 
         public static void UpdateLocalScale(this Transform obj, Vector3 value)
@@ -304,13 +302,13 @@ namespace DalriVex.FlatArmy
             // Full orthographic view height in world units. Pixel sizes are divided by screen
             // height on every axis to keep them square: size 5, height 1080 and a 216 px width
             // give a scale of 10 * 0.2 = 2.
-            float num = cameraMain.orthographicSize * 2f;
-            target.UpdateLocalScale(new Vector3(num * (pos.width / ((float)Screen.height)), num * pos.height / ((float)Screen.height), num * pos.height / ((float)Screen.height)));
+            float viewHeight = cameraMain.orthographicSize * 2f;
+            target.UpdateLocalScale(new Vector3(viewHeight * (pos.width / Screen.height), viewHeight * pos.height / Screen.height, viewHeight * pos.height / Screen.height));
             // The rect's x,y corner is in bottom-left screen pixels. The world point goes into
             // localPosition, so it lines up only when the parent sits unrotated and unscaled at
             // the world origin.
-            Vector3 vector = cameraMain.ScreenToWorldPoint(new Vector3(pos.x, pos.y));
-            target.UpdateLocalPosition(new Vector3(vector.x, vector.y, z));
+            Vector3 worldPoint = cameraMain.ScreenToWorldPoint(new Vector3(pos.x, pos.y));
+            target.UpdateLocalPosition(new Vector3(worldPoint.x, worldPoint.y, z));
         }
 
         public static void ScreenToLocal(this Transform target, Vector2 pos, float size, float z = -0.99f)
@@ -320,10 +318,10 @@ namespace DalriVex.FlatArmy
 
         public static void ScreenToWorld(this Transform target, Rect pos, float z = -0.99f)
         {
-            float num = cameraMain.orthographicSize * 2f;
-            target.UpdateLocalScale(new Vector3(num * (pos.width / ((float)Screen.height)), num * pos.height / ((float)Screen.height), num * pos.height / ((float)Screen.height)));
-            Vector3 vector = cameraMain.ScreenToWorldPoint(new Vector3(pos.x, pos.y));
-            target.UpdatePosition(new Vector3(vector.x, vector.y, z));
+            float viewHeight = cameraMain.orthographicSize * 2f;
+            target.UpdateLocalScale(new Vector3(viewHeight * (pos.width / Screen.height), viewHeight * pos.height / Screen.height, viewHeight * pos.height / Screen.height));
+            Vector3 worldPoint = cameraMain.ScreenToWorldPoint(new Vector3(pos.x, pos.y));
+            target.UpdatePosition(new Vector3(worldPoint.x, worldPoint.y, z));
         }
 
         public static void UpdateEnabled(this Renderer rend, bool value)
@@ -354,7 +352,7 @@ namespace DalriVex.FlatArmy
         public static T GetRandomValue<T>(this IEnumerable<T> collection)
         {
             // Copies the whole sequence into an array on every call.
-            return collection.ToArray<T>().GetRandomValue<T>();
+            return collection.ToArray().GetRandomValue();
         }
 
         public static void AddNewOnly<T>(this List<T> collection, T item)
@@ -392,16 +390,15 @@ namespace DalriVex.FlatArmy
 
         public static float Range(this System.Random rand, float from, float to)
         {
-            float num = to - from;
+            float span = to - from;
             // The result lies in [from, to), because NextDouble never reaches 1.
-            return (from + (((float) rand.NextDouble()) * num));
+            return from + (float) rand.NextDouble() * span;
         }
 
         public static DateTime ParseUTCDate(string raw)
         {
             // Parsed with invariant culture, and any stated offset is converted to UTC.
-            DateTime time = DateTime.Parse(raw, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal);
-            return time;
+            return DateTime.Parse(raw, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal);
         }
 
         public static ComponentInfo GetComponentInfo(UnityEngine.Component original)
@@ -414,18 +411,18 @@ namespace DalriVex.FlatArmy
                 Properties = new Dictionary<System.Reflection.PropertyInfo, object>()
             };
             System.Reflection.PropertyInfo[] properties = info.ComponentType.GetProperties(bindingAttr);
-            foreach (System.Reflection.PropertyInfo info2 in properties)
+            foreach (System.Reflection.PropertyInfo property in properties)
             {
-                object[] customAttributes = info2.GetCustomAttributes(typeof(ObsoleteAttribute), false);
-                if (info2.CanWrite && (customAttributes.Length == 0))
+                object[] customAttributes = property.GetCustomAttributes(typeof(ObsoleteAttribute), false);
+                if (property.CanWrite && (customAttributes.Length == 0))
                 {
                     // These three names are never captured, even when writable.
-                    if (((info2.Name != "useConeFriction") && (info2.Name != "inertiaTensor")) && (info2.Name != "inertiaTensorRotation"))
+                    if (property.Name != "useConeFriction" && property.Name != "inertiaTensor" && property.Name != "inertiaTensorRotation")
                     {
                         // Getters that throw are skipped and leave no entry.
                         try
                         {
-                            info.Properties[info2] = info2.GetValue(original, null);
+                            info.Properties[property] = property.GetValue(original, null);
                         }
                         catch
                         {
@@ -435,12 +432,12 @@ namespace DalriVex.FlatArmy
             }
             info.Fields = new Dictionary<System.Reflection.FieldInfo, object>();
             System.Reflection.FieldInfo[] fields = info.ComponentType.GetFields(bindingAttr);
-            foreach (System.Reflection.FieldInfo info3 in fields)
+            foreach (System.Reflection.FieldInfo field in fields)
             {
-                object[] objArray2 = info3.GetCustomAttributes(typeof(ObsoleteAttribute), false);
-                if (objArray2.Length == 0)
+                object[] obsoleteAttributes = field.GetCustomAttributes(typeof(ObsoleteAttribute), false);
+                if (obsoleteAttributes.Length == 0)
                 {
-                    info.Fields[info3] = info3.GetValue(original);
+                    info.Fields[field] = field.GetValue(original);
                 }
             }
             return info;
@@ -451,25 +448,25 @@ namespace DalriVex.FlatArmy
             // Always adds a new component rather than updating an existing one, then assigns the
             // captured values in dictionary order.
             UnityEngine.Component component = target.AddComponent(info.ComponentType);
-            foreach (KeyValuePair<System.Reflection.PropertyInfo, object> pair in info.Properties)
+            foreach (KeyValuePair<System.Reflection.PropertyInfo, object> property in info.Properties)
             {
-                pair.Key.SetValue(component, pair.Value, null);
+                property.Key.SetValue(component, property.Value, null);
             }
-            foreach (KeyValuePair<System.Reflection.FieldInfo, object> pair2 in info.Fields)
+            foreach (KeyValuePair<System.Reflection.FieldInfo, object> field in info.Fields)
             {
-                pair2.Key.SetValue(component, pair2.Value);
+                field.Key.SetValue(component, field.Value);
             }
         }
 
         public static void Debug(object obj, Color color)
         {
             // Rich-text log line. The colour goes in as six hex digits without "#".
-            UnityEngine.Debug.LogFormat("<color=#{1}><size=24>{0}</size></color>", new object[] { obj, RGBToHex(color) });
+            UnityEngine.Debug.LogFormat("<color=#{1}><size=24>{0}</size></color>", obj, RGBToHex(color));
         }
 
         public static void Debug(object obj)
         {
-            UnityEngine.Debug.LogFormat("<color=#{1}><size=24>{0}</size></color>", new object[] { obj, RGBToHex(UnityEngine.Color.green) });
+            UnityEngine.Debug.LogFormat("<color=#{1}><size=24>{0}</size></color>", obj, RGBToHex(UnityEngine.Color.green));
         }
 
         private static string RGBToHex(Color color)
@@ -477,19 +474,19 @@ namespace DalriVex.FlatArmy
             // Each channel splits into a high nibble (floor of /16) and a low nibble (% 16): r = 1
             // gives 255, which gives "F" and "F". Channels above 1 index past the 16-character
             // table in GetHex.
-            string str = GetHex((int) Mathf.Floor((int) (color.r * 255f) / 16f));
-            string str2 = GetHex((int) Mathf.Round((int) (color.r * 255f) % 16f));
-            string str3 = GetHex((int) Mathf.Floor((int) (color.g * 255f) / 16f));
-            string str4 = GetHex((int) Mathf.Round((int) (color.g * 255f) % 16f));
-            string str5 = GetHex((int) Mathf.Floor((int) (color.b * 255f) / 16f));
-            string str6 = GetHex((int) Mathf.Round((int) (color.b * 255f) % 16f));
-            return (((((str + str2) + str3) + str4) + str5) + str6);
+            string redHigh = GetHex((int) Mathf.Floor((int) (color.r * 255f) / 16f));
+            string redLow = GetHex((int) Mathf.Round((int) (color.r * 255f) % 16f));
+            string greenHigh = GetHex((int) Mathf.Floor((int) (color.g * 255f) / 16f));
+            string greenLow = GetHex((int) Mathf.Round((int) (color.g * 255f) % 16f));
+            string blueHigh = GetHex((int) Mathf.Floor((int) (color.b * 255f) / 16f));
+            string blueLow = GetHex((int) Mathf.Round((int) (color.b * 255f) % 16f));
+            return redHigh + redLow + greenHigh + greenLow + blueHigh + blueLow;
         }
 
         private static string GetHex(int d)
         {
-            string str = "0123456789ABCDEF";
-            return (string.Empty + str[d]);
+            string digits = "0123456789ABCDEF";
+            return digits[d].ToString();
         }
     }
 }
