@@ -112,19 +112,19 @@ namespace DalriVex.FlatArmy
                 // adds every known friend.
                 if (IsConnected && chatClient != null)
                 {
-                    string[] array = (from o in currentFriends.Keys
-                                      where list.Count((PhotonAccountInfo f) => f.Nickname == o) == 0
-                                      select o).ToArray();
-                    if (array.Length > 0)
+                    string[] removedFriends = (from o in currentFriends.Keys
+                                               where list.Count(f => f.Nickname == o) == 0
+                                               select o).ToArray();
+                    if (removedFriends.Length > 0)
                     {
-                        chatClient.RemoveFriends(array);
+                        chatClient.RemoveFriends(removedFriends);
                     }
-                    string[] array2 = (from o in list
-                                       where !currentFriends.ContainsKey(o.Nickname)
-                                       select o.Nickname).ToArray();
-                    if (array2.Length > 0)
+                    string[] addedFriends = (from o in list
+                                             where !currentFriends.ContainsKey(o.Nickname)
+                                             select o.Nickname).ToArray();
+                    if (addedFriends.Length > 0)
                     {
-                        chatClient.AddFriends(array2);
+                        chatClient.AddFriends(addedFriends);
                     }
                 }
                 else
@@ -132,7 +132,7 @@ namespace DalriVex.FlatArmy
                     Connect();
                 }
                 // Names no longer listed are dropped, and incoming entries replace stored ones but
-                // keep the known status; the dictionary is updated after AddFriends, so array2
+                // keep the known status; the dictionary is updated after AddFriends, so addedFriends
                 // sees only names that were missing before this call.
                 foreach (string name in currentFriends.Keys.Except(list.Select(f => f.Nickname)).ToArray())
                     currentFriends.Remove(name);
@@ -235,10 +235,10 @@ namespace DalriVex.FlatArmy
             Debug.Log("[ChatManager] OnConnected");
             // Friends gathered before the connection existed are registered here, so status
             // updates start arriving for them.
-            string[] array = currentFriends.Keys.ToArray<string>();
-            if (array.Length > 0)
+            string[] friendNames = currentFriends.Keys.ToArray();
+            if (friendNames.Length > 0)
             {
-                chatClient.AddFriends(array);
+                chatClient.AddFriends(friendNames);
             }
             // Rejoins the squad channel after a reconnect if a squad is still set up.
             SquadGameInfo squadGameInfo = Main.Instance.Data.Get<SquadGameInfo>("squad_setup_game_info");
@@ -321,7 +321,7 @@ namespace DalriVex.FlatArmy
 
         public void OnGetMessages(string channelName, string[] senders, object[] messages)
         {
-            Debug.Log("[ChatManager] OnGetMessages from " + channelName + " : " + messages.Last<object>().ToString());
+            Debug.Log("[ChatManager] OnGetMessages from " + channelName + " : " + messages.Last().ToString());
             // Text on the squad's channel is shown on the squad panel.
             SquadGameInfo squad = Main.Instance.Data.Get<SquadGameInfo>("squad_setup_game_info");
             for (int i = 0; squad != null && squad.ChannelName == channelName && i < messages.Length; i++)
@@ -348,16 +348,10 @@ namespace DalriVex.FlatArmy
             {
                 return;
             }
-            Debug.Log(string.Concat(new object[]
-            {
-                "[ChatManager] OnPrivateMessage ",
-                sender,
-                " ",
-                message
-            }));
+            Debug.Log("[ChatManager] OnPrivateMessage " + sender + " " + message);
             // Private messages go to handlers bound to PrivateMessageEvent, with sender and
             // message as arguments.
-            channelsEventManager.Invoke("private", null, new object[]
+            channelsEventManager.Invoke(PrivateMessageEvent, null, new object[]
             {
                 sender,
                 message
@@ -386,16 +380,16 @@ namespace DalriVex.FlatArmy
         {
             for (int i = 0; i < channels.Length; i++)
             {
-                string text = channels[i];
-                bool flag = results[i];
-                Debug.Log("[ChatManager] OnSubscribed " + text + " : " + flag.ToString());
+                string channel = channels[i];
+                bool subscribed = results[i];
+                Debug.Log("[ChatManager] OnSubscribed " + channel + " : " + subscribed.ToString());
                 // Queued messages are sent in the order they were added, and only when the
                 // subscription succeeded; on failure they stay queued.
-                if (flag && channelsQues.ContainsKey(text))
+                if (subscribed && channelsQues.ContainsKey(channel))
                 {
-                    while (channelsQues[text].Count > 0)
+                    while (channelsQues[channel].Count > 0)
                     {
-                        chatClient.PublishMessage(text, channelsQues[text].Dequeue());
+                        chatClient.PublishMessage(channel, channelsQues[channel].Dequeue());
                     }
                 }
             }
@@ -405,8 +399,8 @@ namespace DalriVex.FlatArmy
         {
             for (int i = 0; i < channels.Length; i++)
             {
-                string text = channels[i];
-                Debug.Log("[ChatManager] OnUnsubscribed " + text);
+                string channel = channels[i];
+                Debug.Log("[ChatManager] OnUnsubscribed " + channel);
             }
         }
     }
