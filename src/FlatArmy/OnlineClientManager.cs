@@ -70,7 +70,7 @@ namespace DalriVex.FlatArmy
             // Both limits are in ms and must hold together. For example, a 180 round trip with 160
             // variance is a bad connection. This is only read after Connected has ruled out a null
             // client.
-            get { return PhotonClient.loadBalancingPeer.RoundTripTime < 220 && PhotonClient.loadBalancingPeer.RoundTripTimeVariance < 150; }
+            get { return PhotonClient.loadBalancingPeer.RoundTripTime < Constants.MaxPing && PhotonClient.loadBalancingPeer.RoundTripTimeVariance < Constants.MaxVariance; }
         }
 
         public OnlineClientStatusEnum Status
@@ -140,7 +140,7 @@ namespace DalriVex.FlatArmy
                     {
                         SetPingStatus(ConnectionQualityEnum.GoodConnection);
                     }
-                    else if (PhotonClient.loadBalancingPeer.RoundTripTime > 220 && PhotonClient.loadBalancingPeer.RoundTripTimeVariance > 150)
+                    else if (PhotonClient.loadBalancingPeer.RoundTripTime > Constants.MaxPing && PhotonClient.loadBalancingPeer.RoundTripTimeVariance > Constants.MaxVariance)
                     {
                         SetPingStatus(ConnectionQualityEnum.BadConnection);
                     }
@@ -309,7 +309,7 @@ namespace DalriVex.FlatArmy
             // and over. For example, latencies -1, 90, 60 and 240 pick the 60 region.
             bestServer = infos
                    .OrderBy(o => o.latency)
-                   .FirstOrDefault(o => o.latency > 0 && o.latency < 220);
+                   .FirstOrDefault(o => o.latency > 0 && o.latency < Constants.MaxPing);
 
             infos.ForEach(o =>
             {

@@ -58,7 +58,7 @@ namespace DalriVex.FlatArmy
             var roomOptions = new RoomOptions();
             roomOptions.IsOpen = true;
             roomOptions.IsVisible = true;
-            roomOptions.MaxPlayers = 4;
+            roomOptions.MaxPlayers = Constants.maxPlayersInRoom;
             // Only these keys appear in lobby listings. FirstBlood, Hash and EF are seen only
             // inside the room.
             roomOptions.CustomRoomPropertiesForLobby = new string[] {"Elo", "Level", "MapKey", "GameType", "Opened", "EndTime"};

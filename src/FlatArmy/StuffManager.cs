@@ -141,18 +141,18 @@ namespace DalriVex.FlatArmy
             // FixedDamage is 1 here; config weapons keep the NaN set by the constructor. Because
             // "frag_grenade" is also in the enabled keys, a configured entry with that key is
             // added as a second weapon.
-            var weaponRocket = new StuffWeapon();
-            weaponRocket.StuffId = -10;
-            weaponRocket.Key = "frag_grenade";
-            weaponRocket.DamageType = DamageTypeEnum.HandGrenade;
-            weaponRocket.Slot = WeaponSlotEnum.Grenade;
-            weaponRocket.BulletMass = 10;
-            weaponRocket.BulletSpeed = 10;
-            weaponRocket.Custom = 1.5f;
-            weaponRocket.FixedDamage = 1f;
-            weaponRocket.RateOfFireInterval = new Interval(1f, 1f);
-            weaponRocket.LevelInterval = new Interval(0, 99);
-            Weapons.Add(weaponRocket);
+            var grenade = new StuffWeapon();
+            grenade.StuffId = -10;
+            grenade.Key = "frag_grenade";
+            grenade.DamageType = DamageTypeEnum.HandGrenade;
+            grenade.Slot = WeaponSlotEnum.Grenade;
+            grenade.BulletMass = 10;
+            grenade.BulletSpeed = 10;
+            grenade.Custom = 1.5f;
+            grenade.FixedDamage = 1f;
+            grenade.RateOfFireInterval = new Interval(1f, 1f);
+            grenade.LevelInterval = new Interval(0, 99);
+            Weapons.Add(grenade);
 
             if (stuffNode["weapons"] != null) {
                 // Weapons are parsed for every node but kept only when their key is in this list.
@@ -246,9 +246,9 @@ namespace DalriVex.FlatArmy
                             1000f / node.GetAttrInt("cooldown_max"));
                     // heat_per_shot is read as a float and truncated toward zero.
                     weapon.HeatPerShot = (int)node.GetAttrFloat("heat_per_shot");
-                    // Damage type 0 means melee, HandGrenade goes to the grenade slot, and every
+                    // Melee goes to the melee slot, HandGrenade to the grenade slot, and every
                     // other type is primary.
-                    if ((byte)weapon.DamageType == 0) {
+                    if (weapon.DamageType == DamageTypeEnum.Melee) {
                         weapon.Slot = WeaponSlotEnum.Melee;
                     } else if (weapon.DamageType == DamageTypeEnum.HandGrenade) {
                         weapon.Slot = WeaponSlotEnum.Grenade;
