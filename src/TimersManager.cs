@@ -47,7 +47,7 @@ namespace DalriVex
                         Timer timerAttr = attr as Timer;
                         TimerInfo timerInfo = new TimerInfo
                         {
-                            timerInfo = timerAttr,
+                            timer = timerAttr,
                             method = methodInfo,
                             lastCall = timerAttr.oneTime ? Time.time : -timerAttr.delay
                         };
@@ -97,7 +97,7 @@ namespace DalriVex
             {
                 TimerInfo timerInfo = timers[i];
                 // A delay of zero or less fires on every call.
-                if (Time.time - timerInfo.lastCall < timerInfo.timerInfo.delay)
+                if (Time.time - timerInfo.lastCall < timerInfo.timer.delay)
                 {
                     continue;
                 }
@@ -105,7 +105,7 @@ namespace DalriVex
                 // An exception thrown here leaves Service, skipping the remaining timers and all
                 // tasks.
                 timerInfo.method.Invoke(target, null);
-                if (timerInfo.timerInfo.oneTime)
+                if (timerInfo.timer.oneTime)
                 {
                     timers.Remove(timerInfo);
                     i--;
@@ -146,7 +146,7 @@ namespace DalriVex
 
         private class TimerInfo
         {
-            public Timer timerInfo;
+            public Timer timer;
             public MethodInfo method;
             public float lastCall;
         }

@@ -189,8 +189,7 @@ namespace DalriVex.FlatArmy
 
 		public IRewardItem Salvage()
 		{
-			var salvage = InventoryItem.Generate(Rarity, false);
-			return salvage;
+			return InventoryItem.Generate(Rarity, false);
 		}
 
 		public static ArmorItem Create(int stuffId)
@@ -204,9 +203,9 @@ namespace DalriVex.FlatArmy
 		{
 			// Quality is the player's level progress jittered by up to ±0.2 and kept in 0..1, e.g.
 			// progress 0.9 with +0.15 clamps to 1.0.
-			var i = Mathf.Clamp01(progress + UnityEngine.Random.Range(-0.2f, 0.2f));
+			var modifier = Mathf.Clamp01(progress + UnityEngine.Random.Range(-0.2f, 0.2f));
 
-			return new ArmorItem(stuffId, level, i, 0);
+			return new ArmorItem(stuffId, level, modifier, 0);
 		}
 		
 		public static ArmorItem Create(Rarity rarity, ArmorSlotEnum slot, float progress, int level)

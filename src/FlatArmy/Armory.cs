@@ -35,10 +35,9 @@ namespace DalriVex.FlatArmy
 			var res = new List<WeaponItem>();
 			foreach (var type in Helper.GetWeaponTypes())
 			{
-				var damType = type;
 				// Highest DPS weapon per damage type; types with no owned weapon are simply
 				// skipped.
-				var weapon = guns.Where(o => o.StuffWeapon.DamageType == damType).OrderByDescending(g => g.DPS).FirstOrDefault();
+				var weapon = guns.Where(o => o.StuffWeapon.DamageType == type).OrderByDescending(g => g.DPS).FirstOrDefault();
 				if (weapon != null)
 					res.Add(weapon);
 			}

@@ -9,18 +9,18 @@ namespace DalriVex.FlatArmy
 		{
 			get
 			{
-				List<string> strList = new List<string>();
-				strList.Add("mobile");
+				List<string> parts = new List<string>();
+				parts.Add("mobile");
 				if (CharacterData.Instance.IsCheater)
 				{
-					strList.Add("cheater");
+					parts.Add("cheater");
 				}
 				if (Options.IsServerTest)
 				{
-					strList.Add("test");
+					parts.Add("test");
 				}
-				strList.Add(ProtocolVersion.ToString());
-				return string.Join(".", strList.ToArray());
+				parts.Add(ProtocolVersion.ToString());
+				return string.Join(".", parts.ToArray());
 			}
 		}
 		public const string WebServerPublic = "https://game.example";

@@ -140,10 +140,7 @@ namespace DalriVex.FlatArmy
 							Debug.LogError("Can't find armor with id " + StuffId);
 							return null;
 						}
-						ArmorItem newArmor =  new ArmorItem(stuff.StuffId, Level, Modifier, upgrades);
-						
-						
-						return newArmor;
+						return new ArmorItem(stuff.StuffId, Level, Modifier, upgrades);
 					}
 				}
 			}
@@ -284,10 +281,7 @@ namespace DalriVex.FlatArmy
 							Debug.LogError("Can't find weapon with id " + StuffId);
 							return null;
 						}
-						WeaponItem newWeapon =  new WeaponItem(StuffId, Level, AccuracyModifier, RateOfFireModifier, DpsModifier, upgrades);
-						
-						
-						return newWeapon;
+						return new WeaponItem(StuffId, Level, AccuracyModifier, RateOfFireModifier, DpsModifier, upgrades);
 					}
 				}
 			}

@@ -132,12 +132,11 @@ namespace DalriVex.FlatArmy
 			button.armorStats.gameObject.SetActive(false);
 			button.weaponStats.gameObject.SetActive(true);
 
-		    var currentItem = item;
             // The button gets its equipped and selected state from these two checks whenever
             // "update_character_model" fires.
             button.AddSelectionDelegate("update_character_model",
-		        () => CharacterData.Instance.ArmoryInfo.IsEquipedItem(currentItem),
-		        () => currentItem == Model.Get("current_selected_item"));
+		        () => CharacterData.Instance.ArmoryInfo.IsEquipedItem(item),
+		        () => item == Model.Get("current_selected_item"));
             
 			button.AddAction("current_selected_item", item);
 
@@ -153,10 +152,9 @@ namespace DalriVex.FlatArmy
 			button.armorStats.gameObject.SetActive(true);
 			button.weaponStats.gameObject.SetActive(false);
 
-		    var currentItem = item;
             button.AddSelectionDelegate("update_character_model",
-		        () => CharacterData.Instance.ArmoryInfo.IsEquipedItem(currentItem),
-		        () => currentItem == Model.Get("current_selected_item"));
+		        () => CharacterData.Instance.ArmoryInfo.IsEquipedItem(item),
+		        () => item == Model.Get("current_selected_item"));
             
 		    button.AddAction("current_selected_item", item);
 
@@ -225,8 +223,7 @@ namespace DalriVex.FlatArmy
 
 			foreach (var ac in armorButtons.Where(o => CharacterData.Instance.ArmoryInfo.Armors.Contains(o.Key)).OrderByDescending(o => o.Key.Armor))
 			{
-				var a = ac.Key;
-				UpdateItem(a);
+				UpdateItem(ac.Key);
 			}
 
 			foreach (var toggle in armorFilters)
@@ -273,8 +270,7 @@ namespace DalriVex.FlatArmy
 
 			foreach (var ac in weaponButtons.Where(o => CharacterData.Instance.ArmoryInfo.Weapons.Contains(o.Key)).OrderByDescending(o => o.Key.DPS))
 			{
-				var a = ac.Key;
-				UpdateItem(a);
+				UpdateItem(ac.Key);
 			}
 
 			foreach (var toggle in weaponFilters)

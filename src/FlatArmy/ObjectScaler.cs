@@ -12,8 +12,8 @@ namespace DalriVex.FlatArmy
         {
             // Triangle wave with period seconds: x goes 1→0→1, so the scale is maxScale at each
             // period start and minScale halfway. period must be nonzero.
-            var b = (Time.time % period) / period;
-            var x = Mathf.Abs(b - 0.5f) * 2;
+            var phase = (Time.time % period) / period;
+            var x = Mathf.Abs(phase - 0.5f) * 2;
 
             transform.localScale = Vector3.one * Mathf.Lerp(minScale, maxScale, x);
         }

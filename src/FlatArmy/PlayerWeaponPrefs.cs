@@ -66,9 +66,7 @@ namespace DalriVex.FlatArmy
 			var str = P31Prefs.getString(weaponsUsageRecordId, string.Empty);
 			foreach(var item in str.Split(';'))
 			{
-				var itemId = 0;
-				var result = int.TryParse(item, out itemId);
-				if (result && weaponIds.Contains(itemId))
+				if (int.TryParse(item, out var itemId) && weaponIds.Contains(itemId))
 					UsedWeaponIds.Add(itemId);
 			}
 		}

@@ -38,7 +38,7 @@ namespace DalriVex.FlatArmy {
         }
 
         public static implicit operator ProtectedFloat(int v) {
-            return new ProtectedFloat((float)v);
+            return new ProtectedFloat(v);
         }
 
         internal string ToString(string v) {

@@ -111,7 +111,7 @@ namespace DalriVex.FlatArmy {
         }
 
         public static List<TeamInfo> PlaceOrder(List<TeamInfo> list) {
-            var num = 1;
+            var place = 1;
             // Sorts by Id descending, then stably by Elo descending, so ties in Elo go to the
             // higher Id: ids 3 and 7 at 1500 give 7 first. The query is deferred, so it re-sorts
             // for both the loop and ToList.
@@ -121,7 +121,7 @@ namespace DalriVex.FlatArmy {
                               select o;
 
             foreach (var account in totalRating) {
-                account.Place = num++;
+                account.Place = place++;
             }
             return totalRating.ToList();
         }

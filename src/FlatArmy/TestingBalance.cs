@@ -107,14 +107,14 @@ namespace DalriVex.FlatArmy
 			}
 			Debug.LogWarning("games played: " + games);
 			Debug.LogWarning("total chests: " + chest);
-			Debug.LogWarning("avg place: " + place / (float)games);
+			Debug.LogWarning("avg place: " + place / games);
 			Debug.LogWarning("elo: " + CharacterData.Instance.Rating.Elo);
 			// Every percentage divides by chest; when no chest was opened, the output is NaN.
-			Debug.LogWarningFormat("common chests: {0} ({1}%)",  parts[Rarity.Common], (float)parts[Rarity.Common] / (float)chest * 100);
-			Debug.LogWarningFormat("uncommon chests: {0} ({1}%)",  parts[Rarity.Uncommon], (float)parts[Rarity.Uncommon] / (float)chest * 100);
-			Debug.LogWarningFormat("rare chests: {0} ({1}%)",  parts[Rarity.Rare], (float)parts[Rarity.Rare] / (float)chest * 100);
-			Debug.LogWarningFormat("gold: {0:0,0} ({1} - {2}%)",  gold, goldChestCount, (float)goldChestCount / (float)chest * 100);
-			Debug.LogWarningFormat("tags: {0:0,0} ({1} - {2}%)",  tags, tagsChestCount, (float)tagsChestCount / (float)chest * 100);
+			Debug.LogWarningFormat("common chests: {0} ({1}%)",  parts[Rarity.Common], (float)parts[Rarity.Common] / chest * 100);
+			Debug.LogWarningFormat("uncommon chests: {0} ({1}%)",  parts[Rarity.Uncommon], (float)parts[Rarity.Uncommon] / chest * 100);
+			Debug.LogWarningFormat("rare chests: {0} ({1}%)",  parts[Rarity.Rare], (float)parts[Rarity.Rare] / chest * 100);
+			Debug.LogWarningFormat("gold: {0:0,0} ({1} - {2}%)",  gold, goldChestCount, (float)goldChestCount / chest * 100);
+			Debug.LogWarningFormat("tags: {0:0,0} ({1} - {2}%)",  tags, tagsChestCount, (float)tagsChestCount / chest * 100);
 			Debug.LogWarningFormat("tags need craft: {0}",  tagsCraft);
 			Debug.LogWarningFormat("tags need upgrade 1: {0}",  tagsUpgrades);
 			Debug.LogWarningFormat("tags need total: {0}",  tagsCraft + tagsUpgrades);
@@ -251,8 +251,8 @@ namespace DalriVex.FlatArmy
 			place += stat.localPlayer.place;
 			// An extra chest drops with probability openExtraChestChance; chests with index at or
 			// past keys roll on the extra balance column.
-			int era = (UnityEngine.Random.value<openExtraChestChance) ? 1 : 0;
-			for (int i = 0; i < stat.localPlayer.keys + era; i++)
+			int extraChests = (UnityEngine.Random.value<openExtraChestChance) ? 1 : 0;
+			for (int i = 0; i < stat.localPlayer.keys + extraChests; i++)
 			{
 				chest++;
 				var reward = Balance.GetChestItem(i>=stat.localPlayer.keys);

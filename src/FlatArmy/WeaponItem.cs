@@ -169,9 +169,8 @@ namespace DalriVex.FlatArmy
 			{
 				foreach (var damageType in Helper.GetWeaponTypes())
 				{
-					var dType = damageType;
-					var wpn = differentWeapons.Where(o => o.DamageType == dType).FirstOrDefault();
-					if (wpn == null) wpn = weapons.Where(o => o.DamageType == dType).FirstOrDefault();
+					var wpn = differentWeapons.Where(o => o.DamageType == damageType).FirstOrDefault();
+					if (wpn == null) wpn = weapons.Where(o => o.DamageType == damageType).FirstOrDefault();
 					if (wpn != null)
 						list.Add(wpn);
 				}

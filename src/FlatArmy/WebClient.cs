@@ -129,10 +129,10 @@ namespace DalriVex.FlatArmy
                             ai.Rating.Elo = childNode.GetAttrFloat("elo");
                             // Entries whose fb_id was not in the request are logged and dropped,
                             // so the result can be shorter than the input.
-                            var result2 = friends.FirstOrDefault(o => o.Id == ai.FacebookId);
-                            if (result2 != null)
+                            var friend = friends.FirstOrDefault(o => o.Id == ai.FacebookId);
+                            if (friend != null)
                             {
-                                ai.FacebookName = result2.Name;
+                                ai.FacebookName = friend.Name;
                                 result.Add(ai);
                             }
                             else
