@@ -96,7 +96,7 @@ namespace DalriVex.FlatArmy
                 this.chatClient.StopThread();
             }
             this.chatClient = new ChatClient(this, ConnectionProtocol.Udp);
-            this.chatClient.Connect("YOUR_PHOTON_CHAT_APP_ID", Constants.protocolVersion, new AuthenticationValues(CharacterData.Instance.Nickname));
+            this.chatClient.Connect(Constants.photonChatAppId, Constants.protocolVersion, new AuthenticationValues(CharacterData.Instance.Nickname));
         }
 
         public void UpdateFacebookFriends(List<PhotonAccountInfo> list)

@@ -336,7 +336,7 @@ namespace DalriVex.FlatArmy
             // wait stops the coroutine before anything is granted.
             yield return new WaitForSeconds(0.4f);
 
-            currentRewardObj = Instantiate(prefab) as GameObject;
+            currentRewardObj = Instantiate(prefab);
             currentRewardObj.GetComponent<RewardCard>().Set(chest.transform, icon, rarity, amount, !(reward is CurrencyItem));
 
 			CharacterData.Instance.AddRewardItem(reward);

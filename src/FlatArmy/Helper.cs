@@ -122,12 +122,12 @@ namespace DalriVex.FlatArmy
 
         public static bool IsOnLayer(GameObject obj, LayerEnum layer)
         {
-            return (obj.layer == ((int) layer));
+            return obj.layer == (int) layer;
         }
 
         public static bool IsOnLayer(RaycastHit hitInfo, LayerEnum layer)
         {
-            return (hitInfo.transform.gameObject.layer == ((int) layer));
+            return hitInfo.transform.gameObject.layer == (int) layer;
         }
 
         /// <summary>
@@ -219,9 +219,9 @@ namespace DalriVex.FlatArmy
         {
             if (from < to)
             {
-                return ((value >= from) && (value <= to));
+                return value >= from && value <= to;
             }
-            return ((value <= from) && (value >= to));
+            return value <= from && value >= to;
         }
 
         public static string ToStringCustom<T>(this IEnumerable<T> items, string separator = ", ")
@@ -372,12 +372,12 @@ namespace DalriVex.FlatArmy
         {
             // Width and height are not clamped, so padding wider than the rect gives a negative
             // size.
-            return new Rect(pos.x + left, pos.y + top, ((pos.width - left) - right), ((pos.height - top) - bot));
+            return new Rect(pos.x + left, pos.y + top, pos.width - left - right, pos.height - top - bot);
         }
 
         public static Rect Padd(this Rect pos, float padd)
         {
-            return new Rect(pos.x + padd, pos.y + padd, (pos.width - (padd * 2f)), (pos.height - (padd * 2f)));
+            return new Rect(pos.x + padd, pos.y + padd, pos.width - padd * 2f, pos.height - padd * 2f);
         }
 
         public static void UpdateActive(this GameObject go, bool value)
@@ -414,7 +414,7 @@ namespace DalriVex.FlatArmy
             foreach (System.Reflection.PropertyInfo property in properties)
             {
                 object[] customAttributes = property.GetCustomAttributes(typeof(ObsoleteAttribute), false);
-                if (property.CanWrite && (customAttributes.Length == 0))
+                if (property.CanWrite && customAttributes.Length == 0)
                 {
                     // These three names are never captured, even when writable.
                     if (property.Name != "useConeFriction" && property.Name != "inertiaTensor" && property.Name != "inertiaTensorRotation")

@@ -83,7 +83,7 @@ namespace DalriVex.FlatArmy
 
 		public ListItem Clone(string itemName, Sprite icon = null)
 		{
-			var l = Instantiate<ListItem>(this);
+			var l = Instantiate(this);
 			// Places the clone next to the template under the same parent.
 			l.transform.SetParentClear(this.transform.parent);
 
